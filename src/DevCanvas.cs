@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using static TechMgr.Datastore;
 
 
 public class DevCanvas : MonoBehaviour
@@ -74,7 +75,7 @@ public class DevCanvas : MonoBehaviour
 
     public void OnClearBtnDown()
     {
-        GameScene.view.StartCoroutine("Success");
+        GameScene.model.StartCoroutine("Success");
     }
 
     public void OnTestBtn2Down()

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using TechMgr.Datastore;
+using static TechMgr.Datastore;
 using TechMgr;
 
 public class GameController : MonoBehaviour

@@ -2469,7 +2469,7 @@ public class GameModel : MonoBehaviour
         ClearTmp();
         yield return WaitFor.s0_2;
         Singleton<GameMgr>.Instance.Audios.PlaySfx(Singleton<GameMgr>.Instance.Audios.Fail);
-        Singleton<OGAnimation>.Instance.Shake(targetGroup.self, 0.1f, 0.5f, false);
+        view.Shake(targetGroup.self, 0.1f, 0.5f, false);
 
 
         if (!GameStatus.isTimeUp)

@@ -88,7 +88,7 @@ public class HomeScene : BaseScene
             GameScene.view.totalLeftKnifeImageGroup.SetActive(false);
             GameScene.view.nextFruitBtn.SetActive(false);
             GameStatus.enableStore = true;
-            GameScene.view.ActiveStoreUI(active: true);
+            GameScene.view.ActiveStoreUI(isActive: true);
             if (GameScene.view.darkModeMask.activeSelf)
             {
                 GameScene.view.darkModeMask.SetActive(false);

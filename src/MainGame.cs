@@ -73,9 +73,9 @@ public class MainGame : MonoBehaviour
                 if(_timeCount == 0 && GameStatus.nowKnifeLeft != 0)
                 {
                     GameStatus.isTimeUp = true;
-                    // The model's Shot is stopped first so no knife can still be thrown once Fail
+                    // The Shot is stopped first so no knife can still be thrown once Fail
                     // has started.
-                    GameScene.model.StopCoroutine("Shot");
+                    GameScene.main.StopCoroutine("Shot");
                     GameScene.model.StartCoroutine("Fail");
                 }
             }

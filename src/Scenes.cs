@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using TechMgr.Datastore;
+using static TechMgr.Datastore;
 using TechMgr;
 
 public abstract class BaseScene: MonoBehaviour

@@ -529,7 +529,7 @@ public class StoreController : MonoBehaviour {
         });
         
         LeanTween.alpha(View.reminder.shadowRT, 0, 1.0f);
-        StopCoroutine("LightRotate");
+        Model.StopCoroutine("LightRotate");
     }
     public void OnExitBtnDown(){
         Model.StartCoroutine("CloseStore");
@@ -621,4 +621,12 @@ public class StoreController : MonoBehaviour {
     
     #endregion
     //==========================================
+    /// <summary>
+    /// The store tabs, in the order of NowStoreTag and storeTab.
+    /// </summary>
+    public enum TagButtonID{
+        FRUIT,
+        KNIFE,
+        WALL
+    }
 }

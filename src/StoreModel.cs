@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using OurGame;
 using Random = UnityEngine.Random;
 
 /// <summary>

@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using UnityEngine;
+
+namespace TechMgr
+{
+    /// <summary>
+    /// Holds the save data. GameDb is read from GameDb.json under persistentDataPath at start and
+    /// written back by SaveGameDbToDisk.
+    /// </summary>
+    public static class Datastore
+    {
+        public static GameDb GameDb = new GameDb();
+
+        static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
+
+        static string FilePath
+        {
+            get { return Path.Combine(Application.persistentDataPath, "GameDb.json"); }
+        }
+
+        /// <summary>
+        /// A missing save starts a new game.
+        /// </summary>
+        public static void LoadGameDbFromDisk()
+        {
+            GameDb = File.Exists(FilePath)
+                ? JsonSerializer.Deserialize<GameDb>(File.ReadAllText(FilePath), options)
+                : new GameDb();
+        }
+
+        /// <summary>
+        /// A delay above 0 writes after that many seconds of game time.
+        /// </summary>
+        public static void SaveGameDbToDisk(float delay = 0f)
+        {
+            if (delay > 0f)
+            {
+                LeanTween.delayedCall(delay, () => SaveGameDbToDisk());
+                return;
+            }
+            Directory.CreateDirectory(Application.persistentDataPath);
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(GameDb, options));
+        }
+    }
+}

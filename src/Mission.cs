@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class Mission : MonoBehaviour
+{
+    public void StartMission(int missionNum)
+    {
+    }
+}
