@@ -11,7 +11,7 @@ namespace TechMgr
     /// </summary>
     public static class Datastore
     {
-        public static GameDb GameDb = new GameDb();
+        public static GameSave GameDb = new GameSave();
 
         static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
 
@@ -26,8 +26,8 @@ namespace TechMgr
         public static void LoadGameDbFromDisk()
         {
             GameDb = File.Exists(FilePath)
-                ? JsonSerializer.Deserialize<GameDb>(File.ReadAllText(FilePath), options)
-                : new GameDb();
+                ? JsonSerializer.Deserialize<GameSave>(File.ReadAllText(FilePath), options)
+                : new GameSave();
         }
 
         /// <summary>

@@ -48,13 +48,30 @@ public static class GameStatus
                       missionTotalKnifePoked = 0,
                       nowBgColorOrder = 0,
                       nowBossRewardKnifeFrameOrder = 0,
-                      nowKnifeLeft = 0,
                       nowKnifePoked = 0,
                       nowKnifeShoted = 0,
                       nowTipOrder = 0,
                       prevInterstitialShowTime = 0,
                       skipCost = 50,
                       totalLeftKnife = 0;
+
+    private static int _nowKnifeLeft;
+
+    /// <summary>
+    /// Knives left to throw; in the story the count shows in leftCountText.
+    /// </summary>
+    public static int nowKnifeLeft
+    {
+        get { return _nowKnifeLeft; }
+        set
+        {
+            _nowKnifeLeft = value;
+            if (nowMission == 0)
+            {
+                GameScene.view.leftCountText.text = value.ToString();
+            }
+        }
+    }
 
     /// <summary>
     /// The knife set and its colour follow the saved knife order, three colours a set.

@@ -59,13 +59,13 @@ public class ItemParameters
 }
 
 /// <summary>
-/// Entry 0 stands for the story; missions are 1-based. obj is the mission's own scene object,
-/// set by the scene when the mission has one.
+/// Entry 0 stands for the story; missions are 1-based and open from unlockStageOrder. obj is the
+/// mission's own scene object, set by the scene when the mission has one.
 /// </summary>
 public class MissionParameters
 {
     public string missionName;
-    public int totalLeftKnife;
+    public int totalLeftKnife, unlockStageOrder;
     public List<StageParameters> stageParamList = new List<StageParameters>();
     [System.Text.Json.Serialization.JsonIgnore]
     public GameObject obj;

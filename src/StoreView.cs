@@ -57,8 +57,43 @@ public class StoreView : MonoBehaviour
     public List<FrameList> knifeFrameList;
     public List<FrameList> wallFrameList;
 
+    /// <summary>
+    /// Starts the store model first, since it builds a new save's sold lists, then shows each
+    /// frame's item and price. The prices of the items still for sale, cheapest first, are what
+    /// the store's notice badge counts.
+    /// </summary>
     public void InitStore()
     {
+        GameScene.storeModel.Init();
+        noticeLPos = noticeObj.transform.localPosition;
+        noticeShadowLPos = noticeShadowObj.transform.localPosition;
+        FillFrames(fruitFrameList, OGTuner.globalParam.fruitItemList, TechMgr.Datastore.GameDb.isSoldFruitFrame);
+        FillFrames(knifeFrameList, OGTuner.globalParam.knifeItemList, TechMgr.Datastore.GameDb.isSoldKnifeFrame);
+        FillFrames(wallFrameList, OGTuner.globalParam.wallItemList, TechMgr.Datastore.GameDb.isSoldWallFrame);
+        GameScene.storeModel.lockedItemPriceList.Sort();
+    }
+
+    /// <summary>
+    /// Free items are the default ones and the boss knives, which are never bought.
+    /// </summary>
+    private void FillFrames(List<FrameList> frames, List<ItemParameters> items, List<bool> isSold)
+    {
+        for (int i = 0; i < frames.Count; i++)
+        {
+            frames[i].sku = items[i].sku;
+            frames[i].price = items[i].price;
+            frames[i].isSold = isSold[i];
+            frames[i].priceText.text = items[i].price > 0 ? items[i].price.ToString() : string.Empty;
+            if (frames[i].isSold)
+            {
+                frames[i].itemObj.name = frames[i].sku;
+                GameScene.storeModel.SetSoldFrame(frames[i]);
+            }
+            else if (items[i].price > 0)
+            {
+                GameScene.storeModel.lockedItemPriceList.Add(items[i].price);
+            }
+        }
     }
 
     [System.Serializable]

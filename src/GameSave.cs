@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// The save data. Values here are those of a new game; lists left null are built by the code
 /// that first uses them.
 /// </summary>
-public class GameDb
+public class GameSave
 {
     public int gameDbSchemaVersion = 0,
                appOpenCount = 0,

@@ -1,0 +1,353 @@
+// The start: builds the scene that Unity would load from the game's scene file - one object per
+// serialized reference field of the scripts, explicit structure only where the scripts walk the
+// hierarchy or collide - registers the prefabs Resources.Load asks for, and wakes the scene.
+// Art is blank placeholders. No game logic lives here.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using TechMgr;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+public static class SceneBuilder
+{
+    /// <summary>
+    /// How many entries the scene gives each list or array field, by field name.
+    /// </summary>
+    static readonly Dictionary<string, int> listLengths = new Dictionary<string, int>
+    {
+        { "targetSetList", 14 }, { "wallSetList", 15 }, { "stageNumTextList", 9 }, { "stageNumObjList", 9 },
+        { "stickerArray", 4 }, { "Item", 5 }, { "mask", 9 }, { "missionBtnList", 6 },
+        { "missionClearImgList", 6 }, { "missionLockImgList", 6 }, { "videoItemList", 1 }, { "coinList", 5 },
+        { "totalLeftKnifeImageList", 10 }, { "storeTab", 3 }, { "wormList", 6 }, { "itemBossViewList", 10 },
+        { "menuImg", 2 },
+    };
+
+    const int knifeSetCount = 10, itemBtnCount = 5;
+
+    public static void Build(string dataDir, bool dev)
+    {
+        EngineLoop.Reset();
+        Application.persistentDataPath = dataDir;
+        Debug.isDebugBuild = dev;
+        Datastore.LoadGameDbFromDisk();
+        OGTuner.Load();
+        EngineLoop.BeginLoad();
+
+        GameObject cameraObj = new GameObject("Main Camera");
+        cameraObj.tag = "MainCamera";
+        cameraObj.transform.position = new Vector3(0f, 0f, -10f);
+        Camera camera = cameraObj.AddComponent<Camera>();
+        camera.orthographic = true;
+        camera.orthographicSize = Screen.height / 200f;
+
+        // Every canvas works in world space at 0.01 units a pixel.
+        Transform root = new GameObject("Canvases").transform;
+        root.localScale = new Vector3(0.01f, 0.01f, 1f);
+
+        GameObject sceneObj = Child("GameScene", root);
+        GameScene gameScene = sceneObj.AddComponent<GameScene>();
+        GameView view = sceneObj.AddComponent<GameView>();
+        sceneObj.AddComponent<GameModel>();
+        sceneObj.AddComponent<GameController>();
+        sceneObj.AddComponent<MainGame>();
+
+        gameScene.RotateCanvas = Child("RotateCanvas", sceneObj.transform).AddComponent<Canvas>();
+        gameScene.wallCanvas = Child("wallCanvas", sceneObj.transform).AddComponent<Canvas>();
+        gameScene.StoreCanvas = Child("StoreCanvas", root).AddComponent<Canvas>();
+        Transform rotateCanvas = gameScene.RotateCanvas.transform;
+
+        BuildTarget(view, rotateCanvas);
+        view.tempGroup = Child("tempGroup", rotateCanvas).transform;
+        view.leftKnifeTempGroup = Child("leftKnifeTempGroup", rotateCanvas).transform;
+        view.coinTempGroup = Child("coinTempGroup", rotateCanvas).transform;
+        BuildKnives(view, rotateCanvas);
+
+        view.wallCanvasTransform = gameScene.wallCanvas.transform;
+        Child("Wall", view.wallCanvasTransform);
+        Child("Wall Cover", view.wallCanvasTransform);
+        view.bossBg = Child("bossBg", view.wallCanvasTransform);
+        view.successEffectGroup = Child("successEffectGroup", sceneObj.transform);
+        view.effectIn = Child("effectIn", Child("Effect In Group", view.successEffectGroup.transform).transform);
+        view.handGroup = Child("handGroup", sceneObj.transform);
+        for (int i = 0; i < 3; i++)
+        {
+            Child("Hand " + i, view.handGroup.transform);
+        }
+        view.missionPanel = Child("missionPanel", sceneObj.transform);
+        view.missionPanel.AddComponent<Mission>();
+        view.iapGroup = new GameView.IapGroup { itemBtnList = new List<GameObject>() };
+        GameObject items = Child("iapItems", sceneObj.transform);
+        for (int i = 0; i < itemBtnCount; i++)
+        {
+            view.iapGroup.itemBtnList.Add(Child("itemBtn " + i, items.transform));
+            Child("Text", view.iapGroup.itemBtnList[i].transform);
+        }
+
+        BuildStore(gameScene.StoreCanvas.gameObject);
+
+        GameObject scenesObj = Child("Scenes", root);
+        scenesObj.AddComponent<Scenes>();
+        Child("Menu", root).AddComponent<Menu>();
+        GameObject mgrObj = Child("GameMgr", root);
+        mgrObj.AddComponent<GameMgr>();
+        Child("DevCanvas", root).AddComponent<DevCanvas>();
+
+        foreach (MonoBehaviour behaviour in Object.FindObjectsOfType<MonoBehaviour>())
+        {
+            Fill(behaviour, behaviour.transform);
+        }
+
+        RegisterPrefabs(view);
+        EngineLoop.EndLoad();
+    }
+
+    /// <summary>
+    /// self holds the fruit shadows and the target; the target holds what turns with the fruit
+    /// (knives, coins) and the fruit images. The target is the fruit the knives stick in.
+    /// </summary>
+    static void BuildTarget(GameView view, Transform parent)
+    {
+        GameView.TargetGroup targetGroup = new GameView.TargetGroup();
+        targetGroup.self = Child("targetGroup", parent);
+        targetGroup.shadowImgGroup = Child("shadowImgGroup", targetGroup.self.transform);
+        targetGroup.target = Child("target", targetGroup.self.transform);
+        targetGroup.rotate = Child("rotate", targetGroup.target.transform);
+        targetGroup.imgGroup = Child("imgGroup", targetGroup.target.transform);
+        Vector2[] circle = new Vector2[16];
+        for (int i = 0; i < circle.Length; i++)
+        {
+            float angle = i * Mathf.PI * 2f / circle.Length;
+            circle[i] = new Vector2(Mathf.Cos(angle) * 250f, Mathf.Sin(angle) * 250f);
+        }
+        targetGroup.target.AddComponent<PolygonCollider2D>().points = circle;
+        view.targetGroup = targetGroup;
+        view.targetDefaultObj = Child("targetDefaultObj", parent);
+        view.shadowDefaultObj = Child("shadowDefaultObj", parent);
+        view.wallDefaultObj = Child("wallDefaultObj", parent);
+    }
+
+    /// <summary>
+    /// Each knife set holds its three colours and its shadow under one group, all hidden until the
+    /// game picks one.
+    /// </summary>
+    static void BuildKnives(GameView view, Transform parent)
+    {
+        view.playerGroup = Child("playerGroup", parent);
+        view.knifeSetList = new List<GameView.KnifeSet>();
+        for (int i = 0; i < knifeSetCount; i++)
+        {
+            GameObject group = Child("Knife Set " + i, view.playerGroup.transform);
+            GameView.KnifeSet set = new GameView.KnifeSet { color = new GameObject[3] };
+            for (int c = 0; c < 3; c++)
+            {
+                set.color[c] = KnifeObj("Knife " + i + c, group.transform);
+                set.color[c].SetActive(false);
+            }
+            set.shadow = Child("Knife Shadow", group.transform);
+            set.shadow.SetActive(false);
+            group.SetActive(false);
+            view.knifeSetList.Add(set);
+        }
+    }
+
+    /// <summary>
+    /// A knife: its tip 200 above its pivot, its handle end 100 below, 40 wide.
+    /// </summary>
+    static GameObject KnifeObj(string name, Transform parent)
+    {
+        GameObject knife = new GameObject(name);
+        knife.transform.SetParent(parent, false);
+        knife.tag = "Player";
+        knife.AddComponent<SpriteRenderer>().sprite = new Sprite { name = name };
+        knife.AddComponent<Knife>();
+        knife.AddComponent<Rigidbody2D>().simulated = false;
+        knife.AddComponent<PolygonCollider2D>().points = new Vector2[]
+        {
+            new Vector2(-20f, -100f), new Vector2(20f, -100f), new Vector2(20f, 200f), new Vector2(-20f, 200f)
+        };
+        return knife;
+    }
+
+    /// <summary>
+    /// The store panel is the canvas' first child; its second holds the enter button and the new
+    /// item show, which opening the store leaves as they are. Each frame holds its item and price.
+    /// </summary>
+    static void BuildStore(GameObject canvas)
+    {
+        StoreView store = canvas.AddComponent<StoreView>();
+        canvas.AddComponent<StoreModel>();
+        canvas.AddComponent<StoreController>();
+        store.panel = Child("View.panel", canvas.transform);
+        GameObject buttons = Child("Store Buttons", canvas.transform);
+        store.enterBtn = Child("Enter Button", buttons.transform);
+        store.newItemAnime = new StoreView.NewItemAnime { groupObj = Child("New Item Anime", buttons.transform) };
+        store.fruitFrameList = Frames("Fruit", OGTuner.globalParam.fruitItemList.Count, store.panel.transform);
+        store.knifeFrameList = Frames("Knife", OGTuner.globalParam.knifeItemList.Count, store.panel.transform);
+        store.wallFrameList = Frames("Wall", OGTuner.globalParam.wallItemList.Count, store.panel.transform);
+    }
+
+    static List<StoreView.FrameList> Frames(string kind, int count, Transform parent)
+    {
+        List<StoreView.FrameList> frames = new List<StoreView.FrameList>();
+        for (int i = 0; i < count; i++)
+        {
+            GameObject self = Child(kind + " Frame " + i, parent);
+            frames.Add(new StoreView.FrameList
+            {
+                self = self,
+                itemObj = Child(kind + " Item " + i, self.transform),
+                priceText = Child("Price " + kind + " " + i, self.transform).GetComponent<Text>()
+            });
+        }
+        return frames;
+    }
+
+    /// <summary>
+    /// The prefabs: the title, one static knife per knife set and colour, the coin and the tip's
+    /// coin button.
+    /// </summary>
+    static void RegisterPrefabs(GameView view)
+    {
+        GameObject home = new GameObject("HomeScene");
+        home.AddComponent<RectTransform>();
+        home.AddComponent<Canvas>();
+        HomeScene homeScene = home.AddComponent<HomeScene>();
+        homeScene.melon = Child("melon", home.transform);
+        homeScene.melonChildTransform = Child("melonChild", homeScene.melon.transform).transform;
+        Fill(homeScene, home.transform);
+        homeScene.tapHint.GetComponent<Text>().text = "Tap to play";
+        Resources.Register("Prefabs/Scenes/HomeScene", home);
+
+        for (int i = 0; i < knifeSetCount; i++)
+        {
+            for (int c = 0; c < 3; c++)
+            {
+                GameObject knife = KnifeObj("Knife Static " + i + c, null);
+                Resources.Register("Prefabs/Knife Static/Knife Static " + i.ToString("00") + c, knife);
+            }
+        }
+
+        GameObject coin = new GameObject("Coin");
+        coin.tag = "Coin";
+        coin.transform.localScale = new Vector3(30f, 30f, 1f);
+        coin.AddComponent<SpriteRenderer>();
+        coin.AddComponent<BoxCollider2D>().size = new Vector2(1.6f, 1.6f);
+        Resources.Register("Prefabs/Coin", coin);
+
+        GameObject coinBtn = Placeholder("Coin Btn");
+        coinBtn.AddComponent<Button>();
+        Child("Coin", coinBtn.transform).SetActive(false);
+        Resources.Register("Prefabs/Coin Btn", coinBtn);
+    }
+
+    /// <summary>
+    /// Gives every empty serialized field of a script its object: a child named after the field
+    /// with the component the field's type names; [Serializable] groups and lists are filled in
+    /// turn.
+    /// </summary>
+    static void Fill(object owner, Transform parent)
+    {
+        for (Type type = owner.GetType(); type != null && type.Assembly == typeof(GameView).Assembly; type = type.BaseType)
+        {
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+            {
+                object value = field.GetValue(owner);
+                if (field.IsDefined(typeof(HideInInspector)))
+                {
+                    // Hidden fields are still serialized: their lists exist, empty.
+                    if (value == null && field.FieldType.IsGenericType)
+                    {
+                        field.SetValue(owner, Activator.CreateInstance(field.FieldType));
+                    }
+                    continue;
+                }
+                if (!IsEmpty(value))
+                {
+                    if (field.FieldType.IsDefined(typeof(SerializableAttribute)) && field.FieldType.IsClass)
+                    {
+                        Fill(value, Child(field.Name, parent).transform);
+                    }
+                    continue;
+                }
+                object made = Make(field.FieldType, field.Name, parent);
+                if (made != null)
+                {
+                    field.SetValue(owner, made);
+                }
+            }
+        }
+    }
+
+    static bool IsEmpty(object value)
+    {
+        return value == null || (value is Object obj && obj == null);
+    }
+
+    static object Make(Type type, string name, Transform parent)
+    {
+        if (type == typeof(GameObject))
+        {
+            return Child(name, parent);
+        }
+        if (typeof(Component).IsAssignableFrom(type))
+        {
+            GameObject obj = Child(name, parent);
+            Component component = obj.GetComponent(type) ?? obj.AddComponent(type);
+            if (component is MonoBehaviour)
+            {
+                Fill(component, obj.transform);
+            }
+            return component;
+        }
+        if (type == typeof(Sprite) || type == typeof(Material) || type == typeof(AudioClip))
+        {
+            Object asset = (Object)Activator.CreateInstance(type);
+            asset.name = name;
+            return asset;
+        }
+        if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
+        {
+            Type elementType = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+            int count;
+            listLengths.TryGetValue(name, out count);
+            IList list = type.IsArray ? Array.CreateInstance(elementType, count) : (IList)Activator.CreateInstance(type);
+            for (int i = 0; i < count; i++)
+            {
+                object element = Make(elementType, name + " " + i, parent);
+                if (type.IsArray) { list[i] = element; } else { list.Add(element); }
+            }
+            return list;
+        }
+        if (type.IsClass && type.IsDefined(typeof(SerializableAttribute)))
+        {
+            object group = Activator.CreateInstance(type);
+            Fill(group, Child(name, parent).transform);
+            return group;
+        }
+        return null;
+    }
+
+    static GameObject Child(string name, Transform parent)
+    {
+        GameObject obj = Placeholder(name);
+        obj.transform.SetParent(parent, false);
+        return obj;
+    }
+
+    /// <summary>
+    /// A blank placeholder that can stand for an image, a text or a sprite.
+    /// </summary>
+    static GameObject Placeholder(string name)
+    {
+        GameObject obj = new GameObject(name);
+        obj.AddComponent<RectTransform>();
+        obj.AddComponent<Image>();
+        obj.AddComponent<Text>();
+        obj.AddComponent<SpriteRenderer>();
+        return obj;
+    }
+}
