@@ -31,6 +31,14 @@ public static class SceneBuilder
     public static void Build(string dataDir, bool dev)
     {
         EngineLoop.Reset();
+        // Each build is a new launch: the game's static state starts afresh.
+        foreach (Type type in typeof(GameScene).Assembly.GetTypes())
+        {
+            if (!type.ContainsGenericParameters)
+            {
+                type.TypeInitializer?.Invoke(null, null);
+            }
+        }
         Application.persistentDataPath = dataDir;
         Debug.isDebugBuild = dev;
         Datastore.LoadGameDbFromDisk();

@@ -11,6 +11,14 @@ public class GameMgr : MonoBehaviour
     {
         Scenes.instance.PopupScene<HomeScene>();
     }
+
+    /// <summary>
+    /// Progress is kept when the player leaves.
+    /// </summary>
+    void OnApplicationQuit()
+    {
+        TechMgr.Datastore.SaveGameDbToDisk();
+    }
 }
 
 /// <summary>

@@ -107,6 +107,7 @@ namespace UnityEngine
             c._gameObject = go;
             go.components.Add(c);
             components.Add(c);
+            if (c is Collider2D col) Physics2DEngine.colliders.Add(col);
             return c;
         }
 
@@ -250,15 +251,17 @@ namespace UnityEngine
         static bool Runnable(MonoBehaviour mb) =>
             !mb.destroyed && mb.awoken && mb.enabled && IsLive(mb._gameObject) && mb._gameObject.activeInHierarchy;
 
+        // Components are only removed at the end of a frame (ProcessDestroys), so the passes
+        // below walk the list by index; ones added meanwhile wait for the next frame's Start.
         internal static void RunStarts()
         {
             bool any = true;
             while (any)
             {
                 any = false;
-                foreach (var c in components.ToArray())
+                for (int i = 0, n = components.Count; i < n && i < components.Count; i++)
                 {
-                    if (c is not MonoBehaviour mb || mb.started || !Runnable(mb)) continue;
+                    if (components[i] is not MonoBehaviour mb || mb.started || !Runnable(mb)) continue;
                     mb.started = true;
                     any = true;
                     if (Send(mb, "Start") is IEnumerator e) StartCoroutine(mb, e, "Start");
@@ -268,8 +271,8 @@ namespace UnityEngine
 
         internal static void RunMessage(string name)
         {
-            foreach (var c in components.ToArray())
-                if (c is MonoBehaviour mb && mb.started && Runnable(mb) && HasMessage(mb, name)) Send(mb, name);
+            for (int i = 0, n = components.Count; i < n && i < components.Count; i++)
+                if (components[i] is MonoBehaviour mb && mb.started && HasMessage(mb, name) && Runnable(mb)) Send(mb, name);
         }
 
         // ---------------------------------------------------------------- destroy
@@ -329,6 +332,7 @@ namespace UnityEngine
             }
             c.destroyed = true;
             components.Remove(c);
+            if (c is Collider2D col) Physics2DEngine.colliders.Remove(col);
         }
 
         // ---------------------------------------------------------------- instantiate

@@ -61,7 +61,9 @@ namespace UnityEngine
     {
         static HashSet<(Collider2D, Collider2D)> overlapping = new HashSet<(Collider2D, Collider2D)>();
 
-        internal static void Reset() => overlapping.Clear();
+        internal static readonly List<Collider2D> colliders = new List<Collider2D>();
+
+        internal static void Reset() { overlapping.Clear(); colliders.Clear(); }
 
         static bool Pending(Component c)
         {
@@ -77,8 +79,8 @@ namespace UnityEngine
         internal static void Step()
         {
             var cols = new List<Collider2D>();
-            foreach (var c in Engine.components.ToArray())
-                if (c is Collider2D col && !col.destroyed && col.enabled && Engine.IsLive(col.gameObject)
+            foreach (var col in colliders)
+                if (!col.destroyed && col.enabled && Engine.IsLive(col.gameObject)
                     && col.gameObject.activeInHierarchy && !Pending(col))
                     cols.Add(col);
             var bodies = new Rigidbody2D[cols.Count];
