@@ -5,7 +5,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using TechMgr;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -31,14 +33,7 @@ public static class SceneBuilder
     public static void Build(string dataDir, bool dev)
     {
         EngineLoop.Reset();
-        // Each build is a new launch: the game's static state starts afresh.
-        foreach (Type type in typeof(GameScene).Assembly.GetTypes())
-        {
-            if (!type.ContainsGenericParameters)
-            {
-                type.TypeInitializer?.Invoke(null, null);
-            }
-        }
+        RestoreStatics();
         Application.persistentDataPath = dataDir;
         Debug.isDebugBuild = dev;
         Datastore.LoadGameDbFromDisk();
@@ -111,6 +106,39 @@ public static class SceneBuilder
 
         RegisterPrefabs(view);
         EngineLoop.EndLoad();
+    }
+
+    static Dictionary<FieldInfo, object> launchStatics;
+
+    /// <summary>
+    /// Each build is a new launch: the static state of the game and of the services goes back to
+    /// what it was when the program started.
+    /// </summary>
+    static void RestoreStatics()
+    {
+        if (launchStatics == null)
+        {
+            launchStatics = new Dictionary<FieldInfo, object>();
+            foreach (Type type in typeof(GameScene).Assembly.GetTypes().Concat(typeof(Ad).Assembly.GetTypes()))
+            {
+                if (type.ContainsGenericParameters)
+                {
+                    continue;
+                }
+                RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!field.IsInitOnly && !field.IsLiteral)
+                    {
+                        launchStatics[field] = field.GetValue(null);
+                    }
+                }
+            }
+        }
+        foreach (KeyValuePair<FieldInfo, object> field in launchStatics)
+        {
+            field.Key.SetValue(null, field.Value);
+        }
     }
 
     /// <summary>

@@ -1794,6 +1794,10 @@ public class GameModel : MonoBehaviour
                         yield return StartCoroutine("ShowIntro", IntroType.ShotLight2);
                         break;
                 }
+                if (nowStageOrder % 10 == 0 && nowStageOrder / 10 <= OGTuner.globalParam.tipStrList.Count)
+                {
+                    yield return StartCoroutine("ShowTip");
+                }
             }
 
             #region 显示「Hard」「Insane」提示
@@ -2799,6 +2803,7 @@ public class GameModel : MonoBehaviour
         GameScene.view.missionBtn.SetActive(false);
         isSkipTip = false;
         GameStatus.nowTipOrder = (nowStageOrder / 10) - 1;
+        TechMgr.Datastore.GameDb.tipSessionList.Add(new TipSession { tipOrder = GameStatus.nowTipOrder });
 
         view.stageTextObj.SetActive(false);
         view.leftCount.SetActive(false);

@@ -1,5 +1,6 @@
 // Stand-in for the phone's native dialogs and share sheet behind TechMgr.NativeHelper: prints them.
-// An alert with a callback stays open until AnswerAlert (the host's `alert N` command, or a test).
+// An alert stays open until AnswerAlert (the host's `alert N` command, or a test); as on iOS, an
+// alert asked for while another is open is not shown.
 using System;
 
 namespace TechMgr
@@ -7,12 +8,13 @@ namespace TechMgr
     public static class NativeHelper
     {
         static Action<int> pendingAlert;
+        static bool isAlertOpen;
 
         /// <summary>The last alert shown: "title | message | negative[ | positive]". Stand-in only.</summary>
         public static string LastAlert { get; private set; }
 
         /// <summary>True while a shown alert waits for an answer. Stand-in only.</summary>
-        public static bool HasPendingAlert => pendingAlert != null;
+        public static bool HasPendingAlert => isAlertOpen;
 
         /// <summary>The image path of the last share. Stand-in only.</summary>
         public static string LastSharedImage { get; private set; }
@@ -20,6 +22,12 @@ namespace TechMgr
         /// <summary>Buttons: 0 = negative, 1 = positive.</summary>
         public static void ShowAlert(string title, string message, string negative, string positive = null, Action<int> onDismiss = null)
         {
+            if (isAlertOpen)
+            {
+                Console.WriteLine($"[alert] not shown, another is open: {title}");
+                return;
+            }
+            isAlertOpen = true;
             LastAlert = positive == null ? $"{title} | {message} | {negative}" : $"{title} | {message} | {negative} | {positive}";
             Console.WriteLine($"[alert] {title}: {message.Replace("\n", " ")} [0: {negative}]" + (positive == null ? "" : $" [1: {positive}]"));
             pendingAlert = onDismiss;
@@ -29,10 +37,11 @@ namespace TechMgr
         /// callback once. False when no alert waits. Stand-in only.</summary>
         public static bool AnswerAlert(int button)
         {
+            if (!isAlertOpen) return false;
             var callback = pendingAlert;
-            if (callback == null) return false;
             pendingAlert = null;
-            callback(button);
+            isAlertOpen = false;
+            callback?.Invoke(button);
             return true;
         }
 
