@@ -232,10 +232,15 @@ public static class SceneBuilder
         for (int i = 0; i < count; i++)
         {
             GameObject self = Child(kind + " Frame " + i, parent);
+            GameObject item = Child(kind + " Item " + i, self.transform);
+            // A fruit or knife item draws its shadow, then its image (child 1, where buying clears
+            // the locked look).
+            Child("Shadow", item.transform);
+            Child("Image", item.transform);
             frames.Add(new StoreView.FrameList
             {
                 self = self,
-                itemObj = Child(kind + " Item " + i, self.transform),
+                itemObj = item,
                 priceText = Child("Price " + kind + " " + i, self.transform).GetComponent<Text>()
             });
         }
@@ -262,7 +267,9 @@ public static class SceneBuilder
         {
             for (int c = 0; c < 3; c++)
             {
+                // Where a knife stands on a fruit of size 1; the coins are placed from here.
                 GameObject knife = KnifeObj("Knife Static " + i + c, null);
+                knife.transform.localPosition = new Vector3(0f, -351f, 0f);
                 Resources.Register("Prefabs/Knife Static/Knife Static " + i.ToString("00") + c, knife);
             }
         }

@@ -23,6 +23,24 @@ public sealed class Play : IDisposable
         Program.Wait(Program.FrameTime);
     }
 
+    /// <summary>
+    /// Plays the title and taps into the game.
+    /// </summary>
+    public void Enter()
+    {
+        Run("wait 3", "HomeScene.OnPointerUp", "wait 4");
+    }
+
+    /// <summary>
+    /// Changes the save, then starts the game again with it.
+    /// </summary>
+    public void Relaunch(Action<GameSave> edit)
+    {
+        edit(TechMgr.Datastore.GameDb);
+        EngineLoop.Quit();
+        Start();
+    }
+
     public void Run(params string[] commands)
     {
         foreach (string command in commands)
