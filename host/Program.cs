@@ -90,7 +90,10 @@ public static class Program
     {
         string[] parts = command.Split('.');
         Type type = typeof(GameScene).Assembly.GetType(parts[0]) ?? throw new ArgumentException("no class " + parts[0]);
-        Object target = Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(b => b.GetType() == type) ?? throw new ArgumentException("no live " + parts[0]);
+        // A button can also call a handler on a hidden object (the mission panel's, say).
+        Object target = Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(b => b.GetType() == type)
+            ?? GameScene.instance.transform.root.GetComponentsInChildren<MonoBehaviour>(true).FirstOrDefault(b => b.GetType() == type)
+            ?? throw new ArgumentException("no live " + parts[0]);
         MethodInfo method = type.GetMethod(parts[1], BindingFlags.Public | BindingFlags.Instance) ?? throw new ArgumentException("no handler " + command);
         object[] args = method.GetParameters()
             .Select(p => Convert.ChangeType(arg, p.ParameterType, CultureInfo.InvariantCulture))

@@ -80,8 +80,24 @@ public static class SceneBuilder
         {
             Child("Hand " + i, view.handGroup.transform);
         }
+        // The tip panel and the boss reward each show and hide with their texts.
+        view.tipGroupTrans = Child("tipGroup", sceneObj.transform).transform;
+        view.tipGroupRT = view.tipGroupTrans.GetComponent<RectTransform>();
+        view.tipText = Child("tipText", view.tipGroupTrans).GetComponent<Text>();
+        view.tipShadowText = Child("tipShadowText", view.tipGroupTrans).GetComponent<Text>();
+        view.tipTapContinueRT = Child("tipTapContinueRT", view.tipGroupTrans).GetComponent<RectTransform>();
+        view.bossRewardGroup = Child("bossRewardGroup", sceneObj.transform);
+        view.bossRewardText = Child("bossRewardText", view.bossRewardGroup.transform).GetComponent<Text>();
+        view.bossRewardUseBtn = Child("bossRewardUseBtn", view.bossRewardGroup.transform);
         view.missionPanel = Child("missionPanel", sceneObj.transform);
         view.missionPanel.AddComponent<Mission>();
+        view.missionPanel.SetActive(false);
+        // Each mission has its own object; entry 0, the story, has none.
+        for (int i = 1; i < OGTuner.globalParam.missionParamList.Count; i++)
+        {
+            OGTuner.globalParam.missionParamList[i].obj = Child("Mission " + i, sceneObj.transform);
+            OGTuner.globalParam.missionParamList[i].obj.AddComponent<MissionBase>();
+        }
         view.iapGroup = new GameView.IapGroup { itemBtnList = new List<GameObject>() };
         GameObject items = Child("iapItems", sceneObj.transform);
         for (int i = 0; i < itemBtnCount; i++)
@@ -102,6 +118,29 @@ public static class SceneBuilder
         foreach (MonoBehaviour behaviour in Object.FindObjectsOfType<MonoBehaviour>())
         {
             Fill(behaviour, behaviour.transform);
+        }
+        // The missions' parts start hidden: the knife count (its icons and number stand in its
+        // group), the next-fruit button and the dark missions' mask.
+        foreach (GameObject icon in view.totalLeftKnifeImageList)
+        {
+            icon.transform.SetParent(view.totalLeftKnifeImageGroup.transform, false);
+        }
+        view.totalLeftKnifeText.transform.SetParent(view.totalLeftKnifeImageGroup.transform, false);
+        view.totalLeftKnifeImageGroup.SetActive(false);
+        view.nextFruitBtn.SetActive(false);
+        view.darkModeMask.SetActive(false);
+        // The coin shop, the worm's dialog and the video coins start hidden until the game opens
+        // them; the dialog's and the coins' parts are inside them.
+        Nest(view.wormDialogPanel.self);
+        Nest(view.videoCoinPanel.self);
+        view.iapGroup.self.SetActive(false);
+        view.wormDialogPanel.self.SetActive(false);
+        view.videoCoinPanel.self.SetActive(false);
+        // The stage flows' panels are hidden until their moment comes.
+        foreach (GameObject panel in new[] { view.introGroup.self, view.tipGroupTrans.gameObject, view.revivePanel.self,
+            view.secondChanceObj, view.shareGroup.panel, view.bossRibbon.group, view.bossRewardGroup })
+        {
+            panel.SetActive(false);
         }
 
         RegisterPrefabs(view);
@@ -209,21 +248,44 @@ public static class SceneBuilder
     }
 
     /// <summary>
-    /// The store panel is the canvas' first child; its second holds the enter button and the new
-    /// item show, which opening the store leaves as they are. Each frame holds its item and price.
+    /// The store canvas: its second child is the store panel ("Panel", the name closing the store
+    /// leaves on), which slides in and holds the enter button with its badge, the new item show
+    /// (both of which opening the store leaves as they are) and the scroll view with the three
+    /// tabs' frames, hidden until the store opens. Each frame holds its item and price. The
+    /// reminder banner ("Reminder Group") and the new item show start hidden.
     /// </summary>
     static void BuildStore(GameObject canvas)
     {
         StoreView store = canvas.AddComponent<StoreView>();
         canvas.AddComponent<StoreModel>();
         canvas.AddComponent<StoreController>();
-        store.panel = Child("View.panel", canvas.transform);
-        GameObject buttons = Child("Store Buttons", canvas.transform);
-        store.enterBtn = Child("Enter Button", buttons.transform);
-        store.newItemAnime = new StoreView.NewItemAnime { groupObj = Child("New Item Anime", buttons.transform) };
-        store.fruitFrameList = Frames("Fruit", OGTuner.globalParam.fruitItemList.Count, store.panel.transform);
-        store.knifeFrameList = Frames("Knife", OGTuner.globalParam.knifeItemList.Count, store.panel.transform);
-        store.wallFrameList = Frames("Wall", OGTuner.globalParam.wallItemList.Count, store.panel.transform);
+        store.coinBase = Child("coinBase", Child("Coin Group", canvas.transform).transform);
+        store.panel = Child("Panel", canvas.transform);
+        store.enterBtn = Child("Enter Button", store.panel.transform);
+        store.noticeObj = Child("noticeObj", store.enterBtn.transform);
+        store.noticeShadowObj = Child("noticeShadowObj", store.enterBtn.transform);
+        store.noticeText = Child("noticeText", store.noticeObj.transform).GetComponent<Text>();
+        store.newItemAnime = new StoreView.NewItemAnime { groupObj = Child("New Item Anime", store.panel.transform) };
+        store.newItemAnime.lightObj = Child("lightObj", store.newItemAnime.groupObj.transform);
+        store.newItemAnime.bannerText = Child("bannerText", store.newItemAnime.groupObj.transform).GetComponent<Text>();
+        store.newItemAnime.groupObj.SetActive(false);
+        store.reminder = new StoreView.Reminder { groupObj = Child("Reminder Group", canvas.transform) };
+        store.reminder.bannerObj = Child("bannerObj", store.reminder.groupObj.transform);
+        store.reminder.itemBoxObj = Child("itemBoxObj", store.reminder.groupObj.transform);
+        store.reminder.groupObj.SetActive(false);
+        store.scrollView = Child("scrollView", store.panel.transform).AddComponent<ScrollRect>();
+        store.fruitPanel = Child("fruitPanel", store.scrollView.transform);
+        store.knifePanel = Child("knifePanel", store.scrollView.transform);
+        store.wallPanel = Child("wallPanel", store.scrollView.transform);
+        store.fruitPanelRT = store.fruitPanel.GetComponent<RectTransform>();
+        store.knifePanelRT = store.knifePanel.GetComponent<RectTransform>();
+        store.wallPanelRT = store.wallPanel.GetComponent<RectTransform>();
+        store.fruitFrameList = Frames("Fruit", OGTuner.globalParam.fruitItemList.Count, store.fruitPanel.transform);
+        store.knifeFrameList = Frames("Knife", OGTuner.globalParam.knifeItemList.Count, store.knifePanel.transform);
+        store.wallFrameList = Frames("Wall", OGTuner.globalParam.wallItemList.Count, store.wallPanel.transform);
+        store.knifePanel.SetActive(false);
+        store.wallPanel.SetActive(false);
+        store.scrollView.gameObject.SetActive(false);
     }
 
     static List<StoreView.FrameList> Frames(string kind, int count, Transform parent)
@@ -283,7 +345,11 @@ public static class SceneBuilder
 
         GameObject coinBtn = Placeholder("Coin Btn");
         coinBtn.AddComponent<Button>();
-        Child("Coin", coinBtn.transform).SetActive(false);
+        // The tip's coin button holds a coin for each coin the tip gives; each tap flies one out.
+        for (int i = 0; i < OGTuner.globalParam.tipCoin; i++)
+        {
+            Child("Coin", coinBtn.transform).SetActive(false);
+        }
         Resources.Register("Prefabs/Coin Btn", coinBtn);
     }
 
@@ -312,7 +378,7 @@ public static class SceneBuilder
                 {
                     if (field.FieldType.IsDefined(typeof(SerializableAttribute)) && field.FieldType.IsClass)
                     {
-                        Fill(value, Child(field.Name, parent).transform);
+                        Fill(value, GroupRoot(value, Child(field.Name, parent).transform));
                     }
                     continue;
                 }
@@ -323,6 +389,41 @@ public static class SceneBuilder
                 }
             }
         }
+    }
+
+    /// <summary>
+    /// Puts a group's other parts inside its self object.
+    /// </summary>
+    static void Nest(GameObject self)
+    {
+        foreach (Transform part in self.transform.parent.Cast<Transform>().ToList())
+        {
+            if (part != self.transform)
+            {
+                part.SetParent(self.transform, false);
+            }
+        }
+    }
+
+    /// <summary>
+    /// A panel's parts move and hide with it: a group's objects are made under its own object (its
+    /// self, group or panel field) when it has one.
+    /// </summary>
+    static Transform GroupRoot(object group, Transform holder)
+    {
+        foreach (string name in new[] { "self", "group", "panel" })
+        {
+            FieldInfo field = group.GetType().GetField(name);
+            if (field != null && field.FieldType == typeof(GameObject))
+            {
+                if (IsEmpty(field.GetValue(group)))
+                {
+                    field.SetValue(group, Child(name, holder));
+                }
+                return ((GameObject)field.GetValue(group)).transform;
+            }
+        }
+        return holder;
     }
 
     static bool IsEmpty(object value)
@@ -368,7 +469,7 @@ public static class SceneBuilder
         if (type.IsClass && type.IsDefined(typeof(SerializableAttribute)))
         {
             object group = Activator.CreateInstance(type);
-            Fill(group, Child(name, parent).transform);
+            Fill(group, GroupRoot(group, Child(name, parent).transform));
             return group;
         }
         return null;
