@@ -129,6 +129,10 @@ public static class SceneBuilder
         view.totalLeftKnifeImageGroup.SetActive(false);
         view.nextFruitBtn.SetActive(false);
         view.darkModeMask.SetActive(false);
+        // The menu button shows from the third stage on; its hint bubble holds its text.
+        view.menuGroup.dialogText.transform.SetParent(view.menuGroup.dialog.transform, false);
+        view.menuGroup.dialog.SetActive(false);
+        view.menuGroup.self.SetActive(false);
         // The coin shop, the worm's dialog and the video coins start hidden until the game opens
         // them; the dialog's and the coins' parts are inside them.
         Nest(view.wormDialogPanel.self);
@@ -136,9 +140,11 @@ public static class SceneBuilder
         view.iapGroup.self.SetActive(false);
         view.wormDialogPanel.self.SetActive(false);
         view.videoCoinPanel.self.SetActive(false);
-        // The stage flows' panels are hidden until their moment comes.
+        // The stage flows' panels are hidden until their moment comes; the gift's backdrop holds
+        // its text.
+        view.giftGroup.bgText.transform.SetParent(view.giftGroup.bg.transform, false);
         foreach (GameObject panel in new[] { view.introGroup.self, view.tipGroupTrans.gameObject, view.revivePanel.self,
-            view.secondChanceObj, view.shareGroup.panel, view.bossRibbon.group, view.bossRewardGroup })
+            view.secondChanceObj, view.shareGroup.panel, view.bossRibbon.group, view.bossRewardGroup, view.giftGroup.bg })
         {
             panel.SetActive(false);
         }
