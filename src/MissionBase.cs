@@ -28,10 +28,21 @@ public class MissionBase : MonoBehaviour
         gameObject.SetActive(false);
     }
 
+    /// <summary>
+    /// Called on every clear with the clear animation, on a fail's retry dialog and on the way
+    /// home. The mission ends on a fail or on its last stage's clear: then its knife count and
+    /// next-fruit button go and the store comes back. A clear mid-way only resets the object.
+    /// </summary>
     public void ResetWhenMissionEnd()
     {
         gameObject.SetActive(false);
-        GameStatus.enableStore = true;
-        GameScene.view.ActiveStoreUI(true);
+        if (GameStatus.isFail
+            || GameStatus.missionStageOrder + 1 == OGTuner.globalParam.missionParamList[GameStatus.nowMission].stageParamList.Count)
+        {
+            GameScene.view.totalLeftKnifeImageGroup.SetActive(false);
+            GameScene.view.nextFruitBtn.SetActive(false);
+            GameStatus.enableStore = true;
+            GameScene.view.ActiveStoreUI(true);
+        }
     }
 }
