@@ -149,6 +149,13 @@ public static class SceneBuilder
             panel.SetActive(false);
         }
 
+        // The stage number strip: each slot holds its number, and the strip holds the slots.
+        for (int i = 0; i < view.stageNumObjList.Count; i++)
+        {
+            view.stageNumObjList[i].transform.SetParent(view.stageNumScrollPanel.transform, false);
+            view.stageNumTextList[i].transform.SetParent(view.stageNumObjList[i].transform, false);
+        }
+
         RegisterPrefabs(view);
         EngineLoop.EndLoad();
     }
