@@ -12,12 +12,13 @@ public class MenuMissionTests
     static Play AtStageFive()
     {
         Play play = new Play();
-        Datastore.GameDb.appOpenCount = 3;
-        Datastore.GameDb.nowStageOrder = 4;
-        Datastore.GameDb.highestStageOrderStay = 4;
-        Datastore.GameDb.coinHoldCount = 300;
-        EngineLoop.Quit();
-        play.Start();
+        play.Relaunch(save =>
+        {
+            save.appOpenCount = 3;
+            save.nowStageOrder = 4;
+            save.highestStageOrderStay = 4;
+            save.coinHoldCount = 300;
+        });
         play.Run("wait 7");
         return play;
     }

@@ -34,11 +34,11 @@ public sealed class Play : IDisposable
     /// <summary>
     /// Changes the save, then starts the game again with it.
     /// </summary>
-    public void Relaunch(Action<GameSave> edit)
+    public void Relaunch(Action<GameSave> edit, bool dev = false)
     {
         edit(TechMgr.Datastore.GameDb);
         EngineLoop.Quit();
-        Start();
+        Start(dev);
     }
 
     public void Run(params string[] commands)

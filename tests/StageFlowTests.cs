@@ -24,11 +24,12 @@ public class StageFlowTests
 
     static void Relaunch(Play play, int stageOrder, bool dev = false)
     {
-        Datastore.GameDb.appOpenCount = 4;
-        Datastore.GameDb.nowStageOrder = stageOrder;
-        Datastore.GameDb.highestStageOrderStay = stageOrder;
-        EngineLoop.Quit();
-        play.Start(dev);
+        play.Relaunch(save =>
+        {
+            save.appOpenCount = 4;
+            save.nowStageOrder = stageOrder;
+            save.highestStageOrderStay = stageOrder;
+        }, dev);
         play.Run("wait 3");
     }
 

@@ -11,16 +11,17 @@ public class StoreTests
     static Play Saved(int coins, int storeVisits = 0)
     {
         Play play = new Play();
-        for (int i = 0; i < storeVisits; i++)
+        play.Relaunch(save =>
         {
-            Datastore.GameDb.storeSessionList.Add(new StoreSession());
-        }
-        Datastore.GameDb.appOpenCount = 4;
-        Datastore.GameDb.highestStageOrderStay = 2;
-        Datastore.GameDb.nowStageOrder = 2;
-        Datastore.GameDb.coinHoldCount = coins;
-        EngineLoop.Quit();
-        play.Start();
+            for (int i = 0; i < storeVisits; i++)
+            {
+                save.storeSessionList.Add(new StoreSession());
+            }
+            save.appOpenCount = 4;
+            save.highestStageOrderStay = 2;
+            save.nowStageOrder = 2;
+            save.coinHoldCount = coins;
+        });
         play.Run("wait 3");
         return play;
     }
