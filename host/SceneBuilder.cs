@@ -113,12 +113,14 @@ public static class SceneBuilder
         Child("Menu", root).AddComponent<Menu>();
         GameObject mgrObj = Child("GameMgr", root);
         mgrObj.AddComponent<GameMgr>();
-        Child("DevCanvas", root).AddComponent<DevCanvas>();
+        DevCanvas devCanvas = Child("DevCanvas", root).AddComponent<DevCanvas>();
 
         foreach (MonoBehaviour behaviour in Object.FindObjectsOfType<MonoBehaviour>())
         {
             Fill(behaviour, behaviour.transform);
         }
+        // The dev console is closed until its button opens it.
+        devCanvas.consoleText.gameObject.SetActive(false);
         // The missions' parts start hidden: the knife count (its icons and number stand in its
         // group), the next-fruit button and the dark missions' mask.
         foreach (GameObject icon in view.totalLeftKnifeImageList)
@@ -144,7 +146,8 @@ public static class SceneBuilder
         // its text.
         view.giftGroup.bgText.transform.SetParent(view.giftGroup.bg.transform, false);
         foreach (GameObject panel in new[] { view.introGroup.self, view.tipGroupTrans.gameObject, view.revivePanel.self,
-            view.secondChanceObj, view.shareGroup.panel, view.bossRibbon.group, view.bossRewardGroup, view.giftGroup.bg })
+            view.secondChanceObj, view.shareGroup.panel, view.bossRibbon.group, view.bossRewardGroup, view.giftGroup.bg,
+            view.giftGroup.self, view.giftGroup.tapZone, view.giftGroup.icon })
         {
             panel.SetActive(false);
         }

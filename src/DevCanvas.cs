@@ -46,6 +46,7 @@ public class DevCanvas : MonoBehaviour
             {
                 nowRotateSpeed = (int)MainGame.nowRotateSpeed;
             }
+            consoleText.text = "Fail: " + stageFailCount + "\nSpeed: " + nowRotateSpeed;
 
             yield return waitSecond;
         }

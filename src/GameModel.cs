@@ -1794,7 +1794,7 @@ public class GameModel : MonoBehaviour
                         yield return StartCoroutine("ShowIntro", IntroType.ShotLight2);
                         break;
                 }
-                if (nowStageOrder % 10 == 0 && nowStageOrder / 10 <= OGTuner.globalParam.tipStrList.Count)
+                if (nowStageOrder >= 10 && nowStageOrder % 10 == 0 && nowStageOrder / 10 <= OGTuner.globalParam.tipStrList.Count)
                 {
                     yield return StartCoroutine("ShowTip");
                 }

@@ -37,7 +37,8 @@ public class GameSave
                 canGetGift = false,
                 canShowStoreTutorial = true;
 
-    public float giftPokeGoal = 25f;
+    public float giftPokeGoal = 25f,
+                 giftKnifePoke = 0f;
 
     public bool[] isStoreTagActived = new bool[2];
 

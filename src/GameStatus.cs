@@ -1,5 +1,6 @@
 /// <summary>
-/// Shared state of the running game. Nothing here is saved; every launch starts from these values.
+/// Shared state of the running game. Apart from the properties read from the save, every launch
+/// starts from these values.
 /// </summary>
 public static class GameStatus
 {
@@ -16,7 +17,7 @@ public static class GameStatus
                        canShowCoinEnterAnimation = true,
                        canShowInterstitial = true,
                        canShowWorm = false,
-                       canSkipBossRibbon = false,
+                       canSkipBossRibbon = true,
                        canSkipIntro = false,
                        canSkipStoreTutorial = true,
                        canSkipTip = false,
@@ -85,8 +86,13 @@ public static class GameStatus
         get { return TechMgr.Datastore.GameDb.nowKnifeOrder % 3; }
     }
 
-    public static float giftKnifePoke = 0f,
-                        nowRotateMaxSpeed = 0f,
+    public static float giftKnifePoke
+    {
+        get { return TechMgr.Datastore.GameDb.giftKnifePoke; }
+        set { TechMgr.Datastore.GameDb.giftKnifePoke = value; }
+    }
+
+    public static float nowRotateMaxSpeed = 0f,
                         nowRotateMinSpeed = 0f,
                         nowRotateSpeed = 0f,
                         nowShotTime = 0.2f;

@@ -153,8 +153,8 @@ public class Knife : MonoBehaviour
     }
 
     /// <summary>
-    /// The two knives are held for the fail and a revive; the zoom keeps the hit point where it
-    /// is while the fruit doubles in size.
+    /// The two knives are held for the fail and a revive; the zoom keeps the fruit's x and goes to
+    /// the fixed fail height while the fruit doubles in size.
     /// </summary>
     void HitKnife(GameObject stuckKnife)
     {
@@ -168,8 +168,7 @@ public class Knife : MonoBehaviour
         GameScene.model.touchPlayer[1] = gameObject;
         transform.SetParent(view.targetGroup.rotateTransform);
         Transform self = view.targetGroup.self.transform;
-        Vector3 hitPoint = self.parent.InverseTransformPoint(stuckKnife.transform.position);
-        GameScene.model.StartCoroutine("Fail", self.localPosition * 2f - hitPoint);
+        GameScene.model.StartCoroutine("Fail", new Vector3(self.localPosition.x, GameModel.fixFailY, self.localPosition.z));
     }
 
     void FillGift()

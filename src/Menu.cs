@@ -39,7 +39,8 @@ public class Menu : MonoBehaviour
     }
 
     /// <summary>
-    /// Pays skipCost coins and goes on to the next stage as a clear would.
+    /// Pays skipCost coins and goes on to the next stage as a clear would; in a mission, as its
+    /// next fruit button does.
     /// </summary>
     public void OnSkipBtnDown()
     {
@@ -52,7 +53,14 @@ public class Menu : MonoBehaviour
         GameScene.model.coinHoldCount -= GameStatus.skipCost;
         GameStatus.isSkipping = true;
         Close();
-        GameScene.model.StartCoroutine("StageChangeIE", true);
+        if (GameStatus.nowMission == 0)
+        {
+            GameScene.model.StartCoroutine("StageChangeIE", true);
+        }
+        else
+        {
+            GameScene.model.StartCoroutine("Success", false);
+        }
     }
 
     /// <summary>

@@ -49,8 +49,12 @@ public class KnifeTests
     {
         using Play play = new Play();
         play.Enter();
+        Vector3 start = GameScene.view.targetGroup.self.transform.localPosition;
         GameStatus.canRotate = false;
-        play.Run("GameController.TapScreen", "wait 0.5", "GameController.TapScreen", "wait 2");
+        play.Run("GameController.TapScreen", "wait 0.5");
+        // The stuck knife stands a little off the knife's line, as when the fruit turns.
+        Fruit.Rotate(0f, 0f, 5f);
+        play.Run("GameController.TapScreen", "wait 2");
         Assert.True(GameStatus.isFail);
         Assert.Same(GameScene.view.failGrayMaterial, GameScene.model.touchPlayer[0].GetComponent<SpriteRenderer>().material);
         Assert.Same(GameScene.view.failGrayMaterial, GameScene.model.touchPlayer[1].GetComponent<SpriteRenderer>().material);
@@ -59,6 +63,7 @@ public class KnifeTests
         Assert.False(GameStatus.isFail);
         Assert.Equal(0, StuckKnives);
         Assert.Contains("leftCount: 5\n", play.Show());
+        Assert.Equal(start, GameScene.view.targetGroup.self.transform.localPosition);
         play.Start();
         Assert.Equal(1, Datastore.GameDb.stageDataList[0].failCount);
     }

@@ -167,6 +167,22 @@ public class MenuMissionTests
     }
 
     [Fact]
+    public void SkippingAMissionsStagesEndsItAsItsLastClearWould()
+    {
+        using Play play = AtStageFive();
+        play.Run("Mission.OnMissionBtnDown", "Mission.StartMission 1", "wait 3");
+        for (int stage = 1; stage <= 3; stage++)
+        {
+            play.Run("Menu.OnMenuBtnDown", "wait 1", "Menu.OnSkipBtnDown", "wait 4");
+        }
+        Assert.Equal("Congrats, Knife Master! | Mission Complete | Okay", NativeHelper.LastAlert);
+        play.Run("alert 0", "wait 2");
+        Assert.Contains("stageNumber: 5\n", play.Show());
+        Assert.Equal(0, GameStatus.nowMission);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
     public void AFailedMissionRestartsFromItsFirstStage()
     {
         using Play play = AtStageFive();

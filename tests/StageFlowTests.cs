@@ -210,6 +210,12 @@ public class StageFlowTests
         Assert.Contains("tipText", play.Show());
         Assert.Null(GameView.tipCoinBtnObj);
         Assert.Equal(2, Datastore.GameDb.tipSessionList.Count);
+
+        // Going on from the last story stage to the first shows no tip.
+        Relaunch(play, OGTuner.stageParam.Count - 1);
+        Clear(play);
+        Assert.Contains("stageNumber: 1\n", play.Show());
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
@@ -239,10 +245,28 @@ public class StageFlowTests
     }
 
     [Fact]
-    public void AFullGiftBarPaysItsCoinsAndTheNextGoalRises()
+    public void LaterBossRibbonsLeaveByThemselves()
     {
-        using Play play = At(5);
+        using Play play = At(28);
+        Clear(play);
+        Assert.Contains("titleText: BOSS 2\n", play.Show());
+        play.Run("wait 3");
+        string screen = play.Show();
+        Assert.DoesNotContain("titleText", screen);
+        Assert.Contains("stageNumber: 30\n", screen);
+        Assert.True(GameStatus.canRotate);
+    }
+
+    [Fact]
+    public void TheGiftBarFillsFromItsStageKeepsItsCountOverARelaunchAndPays()
+    {
+        using Play play = new Play();
+        play.Enter();
+        Throw(play);
+        Assert.False(GameScene.view.giftGroup.self.activeSelf);
+        Assert.Equal(0f, GameStatus.giftKnifePoke);
         GameStatus.giftKnifePoke = 24f;
+        Relaunch(play, 5);
         Throw(play);
         Assert.True(GameScene.view.giftGroup.tapZone.activeSelf);
         play.Run("GameController.OnGiftBtnDown", "wait 5");
@@ -314,6 +338,7 @@ public class StageFlowTests
         using Play play = At(0, true);
         play.Run("DevCanvas.OnBtnDown", "DevCanvas.OnClearBtnDown", "wait 4");
         string screen = play.Show();
+        Assert.Contains("consoleText: Fail: 0 / Speed: " + (int)MainGame.nowRotateSpeed + "\n", screen);
         Assert.Contains("coinText: 150\n", screen);
         Assert.Contains("stageNumber: 2\n", screen);
         Relaunch(play, 1);
