@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
 using UnityEngine;
@@ -31,15 +30,10 @@ namespace TechMgr
         }
 
         /// <summary>
-        /// A delay above 0 writes after that many seconds of game time.
+        /// Writes at once; every caller passes a delay of 0.
         /// </summary>
         public static void SaveGameDbToDisk(float delay = 0f)
         {
-            if (delay > 0f)
-            {
-                LeanTween.delayedCall(delay, () => SaveGameDbToDisk());
-                return;
-            }
             Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllText(FilePath, JsonSerializer.Serialize(GameDb, options));
         }

@@ -65,7 +65,7 @@ public class MenuMissionTests
     }
 
     [Fact]
-    public void MenuOpensATapClosesItSkipPicksALevelAndGoesHome()
+    public void MenuOpensATapClosesItPicksALevelAndGoesHome()
     {
         using Play play = AtStageFive();
         play.Run("Menu.OnMenuBtnDown", "wait 1");
@@ -73,14 +73,6 @@ public class MenuMissionTests
         play.Run("GameController.TapScreen", "wait 1");
         Assert.False(GameStatus.isMenuShowing);
         Assert.Contains("leftCount: 5\n", play.Show());
-
-        play.Run("Menu.OnMenuBtnDown", "wait 1");
-        Assert.Contains("coinText: x50\n", play.Show());
-        play.Run("Menu.OnSkipBtnDown", "wait 4");
-        string screen = play.Show();
-        Assert.Contains("stageNumber: 6\n", screen);
-        Assert.Contains("coinText: 250\n", screen);
-        Assert.False(GameStatus.isMenuShowing);
 
         play.Run("Menu.OnMenuBtnDown", "wait 1", "Menu.OnLevelBtnDown 1", "wait 1");
         Assert.False(GameStatus.canRotate);

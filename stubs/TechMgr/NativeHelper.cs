@@ -13,9 +13,6 @@ namespace TechMgr
         /// <summary>The last alert shown: "title | message | negative[ | positive]". Stand-in only.</summary>
         public static string LastAlert { get; private set; }
 
-        /// <summary>True while a shown alert waits for an answer. Stand-in only.</summary>
-        public static bool HasPendingAlert => isAlertOpen;
-
         /// <summary>The image path of the last share. Stand-in only.</summary>
         public static string LastSharedImage { get; private set; }
 

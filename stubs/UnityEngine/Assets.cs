@@ -12,14 +12,10 @@ namespace UnityEngine
     {
         /// Stand-in addition: art is blank placeholders, so the host may simply new one up.
         public Sprite() { }
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
     }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material material;
         public int sortingOrder;
     }
@@ -33,16 +29,8 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        public Material() { }
-        public Material(Material source)
-        {
-            color = source.color;
-            floats = new Dictionary<string, float>(source.floats);
-            name = source.name;
-        }
         public Color color = Color.white;
         public void SetFloat(string property, float value) => floats[property] = value;
-        public float GetFloat(string property) => floats.TryGetValue(property, out var v) ? v : 0f;
     }
 
     /// A renderer stand-in: the pixels stay blank (transparent).
@@ -112,25 +100,16 @@ namespace UnityEngine
         }
     }
 
-    public class AudioClip : Object
-    {
-        /// Stand-in addition: clips are placeholders the host news up.
-        public AudioClip() { }
-    }
+    public class AudioClip : Object { }
 
-    /// A device stand-in: nothing is heard. PlayOneShot records the clip in playedOneShots.
+    /// A device stand-in: nothing is heard.
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip;
         public bool loop;
-        public float volume = 1f;
-        public bool isPlaying { get; private set; }
-        /// Stand-in addition: every clip PlayOneShot was called with, in order.
-        [NoCopy] public readonly List<AudioClip> playedOneShots = new List<AudioClip>();
 
-        public void Play() { isPlaying = clip != null; }
-        public void Stop() { isPlaying = false; }
-        public void PlayOneShot(AudioClip clip) => playedOneShots.Add(clip);
-        public void PlayOneShot(AudioClip clip, float volumeScale) => playedOneShots.Add(clip);
+        public void Play() { }
+        public void Stop() { }
+        public void PlayOneShot(AudioClip clip) { }
     }
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
         internal enum Wait { Running, NextFrame, Seconds, EndOfFrame, Coroutine }
         internal MonoBehaviour owner;
         internal string methodName;
-        internal IEnumerator root;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal readonly List<Coroutine> waiters = new List<Coroutine>();
         internal bool done;

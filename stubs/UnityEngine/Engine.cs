@@ -17,13 +17,11 @@ namespace UnityEngine
         /// Exceptions thrown by messages and coroutines (they are logged and the frame goes on,
         /// as in Unity). Cleared by Reset.
         public static readonly List<Exception> Exceptions = new List<Exception>();
-        public static bool IsLoading => Engine.loading;
 
         /// One frame: time, Start, Update, OnFrame, coroutines, 2D triggers, LateUpdate,
         /// deferred destroys, end-of-frame coroutines, destroys they made.
         public static void Tick(float dt)
         {
-            Time.unscaledDeltaTime = dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.timeD += Time.deltaTime;
             Time.unscaledTimeD += dt;
@@ -337,7 +335,7 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- instantiate
 
-        internal static Object Instantiate(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+        internal static Object Instantiate(Object original, Transform parent, bool worldStays)
         {
             if ((object)original == null || original.destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject srcGo = original as GameObject ?? (original as Component)?._gameObject;
@@ -358,8 +356,8 @@ namespace UnityEngine
 
             Transform srcT = srcGo._transform, t = root._transform;
             root.name = srcGo.name + "(Clone)";
-            Vector3 wp = pos ?? srcT.position;
-            Quaternion wr = rot ?? srcT.rotation;
+            Vector3 wp = srcT.position;
+            Quaternion wr = srcT.rotation;
             if (parent != null)
             {
                 t.parentInternal = parent;
@@ -507,7 +505,7 @@ namespace UnityEngine
                 Console.Error.WriteLine("Coroutine couldn't be started because the game object '" + mb.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = mb, methodName = methodName, root = routine };
+            var c = new Coroutine { owner = mb, methodName = methodName };
             c.stack.Push(routine);
             coroutines.Add(c);
             Run(c);

@@ -24,8 +24,6 @@ namespace UnityEngine
             set { if (this is Component c) c.gameObject.name = value; else _name = value ?? ""; }
         }
 
-        public int GetInstanceID() => instanceId;
-
         static bool Alive(Object o) => !o.destroyed;
 
         static bool CompareBaseObjects(Object a, Object b)
@@ -39,7 +37,6 @@ namespace UnityEngine
 
         public static bool operator ==(Object a, Object b) => CompareBaseObjects(a, b);
         public static bool operator !=(Object a, Object b) => !CompareBaseObjects(a, b);
-        public static implicit operator bool(Object o) => !CompareBaseObjects(o, null);
         public override bool Equals(object other) => other is Object o ? CompareBaseObjects(this, o) : (other == null && destroyed);
         public override int GetHashCode() => instanceId;
         public override string ToString() => name + " (" + GetType().FullName + ")";
@@ -47,20 +44,9 @@ namespace UnityEngine
         /// Takes effect at the end of the current frame (EngineLoop.Tick); until then the object is
         /// still usable and found.
         public static void Destroy(Object obj) => Engine.Destroy(obj, 0f);
-        public static void Destroy(Object obj, float t) => Engine.Destroy(obj, t);
-        /// Nothing but EngineLoop.Reset destroys objects in the stand-in, so this has nothing to do.
-        public static void DontDestroyOnLoad(Object target) { }
-
-        public static Object Instantiate(Object original) => Engine.Instantiate(original, null, true, null, null);
-        public static Object Instantiate(Object original, Transform parent) => Engine.Instantiate(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Engine.Instantiate(original, parent, instantiateInWorldSpace, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Instantiate(original, null, true, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Engine.Instantiate(original, parent, true, position, rotation);
-        public static T Instantiate<T>(T original) where T : Object => (T)Engine.Instantiate(original, null, true, null, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Instantiate(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Engine.Instantiate(original, parent, worldPositionStays, null, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Instantiate(original, null, true, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Engine.Instantiate(original, parent, true, position, rotation);
+        public static Object Instantiate(Object original, Transform parent) => Engine.Instantiate(original, parent, false);
+        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Engine.Instantiate(original, parent, instantiateInWorldSpace);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Instantiate(original, parent, false);
 
         /// Live objects of the scene on GameObjects active in the hierarchy (no prefab assets).
         public static T FindObjectOfType<T>() where T : Object
@@ -75,11 +61,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class PropertyAttribute : Attribute { }
     public sealed class HideInInspector : Attribute { }
-    public sealed class SerializeField : Attribute { }
-    public class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-    public class SpaceAttribute : PropertyAttribute { public readonly float height; public SpaceAttribute() { height = 8f; } public SpaceAttribute(float height) { this.height = height; } }
-    public class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-    public class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-    public class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-    public class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
+    public class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
+    public class SpaceAttribute : PropertyAttribute { }
 }

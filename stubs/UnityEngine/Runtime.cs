@@ -11,10 +11,7 @@ namespace UnityEngine
     {
         internal static double timeD, unscaledTimeD;
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
-        public static float time => (float)timeD;
-        public static float unscaledTime => (float)unscaledTimeD;
         /// Frame time, not the wall clock, so runs repeat.
         public static float realtimeSinceStartup => (float)unscaledTimeD;
         public static int frameCount { get; internal set; }
@@ -22,7 +19,7 @@ namespace UnityEngine
         internal static void ResetState()
         {
             timeD = unscaledTimeD = 0;
-            deltaTime = unscaledDeltaTime = 0f;
+            deltaTime = 0f;
             timeScale = 1f;
             frameCount = 0;
         }
@@ -41,9 +38,9 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; set; }
     }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork }
 
-    public enum RuntimePlatform { WindowsEditor, OSXEditor, LinuxEditor, IPhonePlayer, Android, LinuxPlayer, WindowsPlayer, OSXPlayer }
+    public enum RuntimePlatform { IPhonePlayer, Android }
 
     public static class Application
     {
@@ -70,22 +67,12 @@ namespace UnityEngine
     {
         /// Settable by the host (a --dev start); false like a release player.
         public static bool isDebugBuild { get; set; }
-        public static void Log(object message) => Console.Error.WriteLine(message);
-        public static void Log(object message, Object context) => Console.Error.WriteLine(message);
-        public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
-        public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
-        public static void LogError(object message, Object context) => LogError(message);
-        public static void LogFormat(string format, params object[] args) => Console.Error.WriteLine(format, args);
-        public static void LogException(Exception e) => Console.Error.WriteLine(e);
     }
 
     public class TextAsset : Object
     {
-        public TextAsset() : this("") { }
         public TextAsset(string text) { this.text = text; }
         public string text { get; }
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
         public override string ToString() => text;
     }
 
@@ -123,13 +110,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static T Load<T>(string path) where T : Object
-        {
-            Object o = Load(path);
-            if (o is GameObject go && typeof(Component).IsAssignableFrom(typeof(T))) return go.GetComponent<T>();
-            return o as T;
-        }
-
         internal static void ResetState() => registered.Clear();
     }
 
@@ -157,21 +137,10 @@ namespace UnityEngine
             float k = orthographicSize * 2f / Screen.height;
             return new Vector3(c.x + (p.x - Screen.width / 2f) * k, c.y + (p.y - Screen.height / 2f) * k, c.z + p.z);
         }
-
-        public Vector3 WorldToScreenPoint(Vector3 w)
-        {
-            Vector3 c = transform.position;
-            float k = orthographicSize * 2f / Screen.height;
-            return new Vector3((w.x - c.x) / k + Screen.width / 2f, (w.y - c.y) / k + Screen.height / 2f, w.z - c.z);
-        }
     }
-
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
     public sealed class Canvas : Behaviour
     {
         public Camera worldCamera;
-        public int sortingOrder;
-        public RenderMode renderMode = RenderMode.WorldSpace;
     }
 }

@@ -14,8 +14,6 @@ namespace UnityEngine
         internal Quaternion _localRotation = Quaternion.identity;
         internal Vector3 _localScale = Vector3.one;
 
-        protected Transform() { }
-
         public Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
         public Quaternion localRotation { get => _localRotation; set => _localRotation = value.NormalizedSafe(); }
         public Vector3 localScale { get => _localScale; set => _localScale = value; }
@@ -37,9 +35,6 @@ namespace UnityEngine
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => parentInternal != null ? Vector3.Scale(parentInternal.lossyScale, _localScale) : _localScale;
-
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
 
         /// Local point to world: scale, rotate, translate, then the same up the parents.
         public Vector3 TransformPoint(Vector3 p)
@@ -82,8 +77,6 @@ namespace UnityEngine
             }
             Engine.RefreshActive(gameObject);
         }
-
-        public int GetSiblingIndex() => parentInternal != null ? parentInternal.children.IndexOf(this) : 0;
         public void SetSiblingIndex(int index)
         {
             if (parentInternal == null) return;
@@ -94,20 +87,6 @@ namespace UnityEngine
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
-        /// A child by name, or a path of names separated by '/'.
-        public Transform Find(string n)
-        {
-            Transform cur = this;
-            foreach (var part in n.Split('/'))
-            {
-                Transform next = null;
-                foreach (var c in cur.children) if (c.gameObject.name == part) { next = c; break; }
-                if (next == null) return null;
-                cur = next;
-            }
-            return cur;
-        }
-
         /// Index-based like Unity's: changing the children while iterating skips, never throws.
         public IEnumerator GetEnumerator()
         {
@@ -117,10 +96,9 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        public enum Axis { Horizontal = 0, Vertical = 1 }
+        public enum Axis { Horizontal = 0 }
 
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta = new Vector2(100f, 100f);
 
@@ -150,7 +128,6 @@ namespace UnityEngine
                 anchoredPosition += Vector2.Scale(d, pivot);
             }
         }
-        public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
 
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {

@@ -1,5 +1,5 @@
 // Part of the plain stand-in for the Unity engine: replaces UnityEngine.Events (UnityEvent),
-// UnityEngine.EventSystems (UIBehaviour, EventTrigger, event data) and UnityEngine.UI (Graphic,
+// UnityEngine.EventSystems (UIBehaviour, EventTrigger) and UnityEngine.UI (Graphic,
 // Image, Text, Button, ScrollRect). Nothing is drawn and there is no input system: the host calls
 // the handlers that buttons and triggers would call.
 using System;
@@ -18,9 +18,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
-        public void Invoke() { foreach (var c in calls.ToArray()) c(); }
     }
 
     [Serializable]
@@ -29,8 +26,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
         public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
-        public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) c(arg0); }
     }
 }
 
@@ -40,31 +35,8 @@ namespace UnityEngine.EventSystems
 
     public abstract class UIBehaviour : MonoBehaviour { }
 
-    public class BaseEventData { }
-
-    public class PointerEventData : BaseEventData
-    {
-        public Vector2 position;
-    }
-
-    public enum EventTriggerType
-    {
-        PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll,
-        UpdateSelected, Select, Deselect, Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel
-    }
-
     public class EventTrigger : MonoBehaviour
     {
-        [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
-
-        [Serializable]
-        public class Entry
-        {
-            public EventTriggerType eventID = EventTriggerType.PointerClick;
-            public TriggerEvent callback = new TriggerEvent();
-        }
-
-        public List<Entry> triggers = new List<Entry>();
     }
 }
 
@@ -78,7 +50,6 @@ namespace UnityEngine.UI
         public Color color = Color.white;
         public bool raycastTarget = true;
         public Material material;
-        public RectTransform rectTransform => transform as RectTransform;
     }
 
     public abstract class MaskableGraphic : Graphic { }
@@ -112,17 +83,8 @@ namespace UnityEngine.UI
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         public RectTransform content;
-        public Vector2 velocity;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 
-        public Vector2 normalizedPosition
-        {
-            get => new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition);
-            set { horizontalNormalizedPosition = value.x; verticalNormalizedPosition = value.y; }
-        }
-        public float horizontalNormalizedPosition;
-        public float verticalNormalizedPosition = 1f;
-
-        public void StopMovement() { velocity = Vector2.zero; }
+        public void StopMovement() { }
     }
 }
