@@ -1645,7 +1645,7 @@ public class GameModel : MonoBehaviour
             // 将关卡物体的角度设定为60度倍数中的一个
             targetGroup.target.transform.rotation = Quaternion.Euler(
                                                     0f, 0f,
-                                                    Random.Range(0, 5) * 60);
+                                                    Random.Range(0, 6) * 60);
             targetGroup.shadowImgGroup.transform.rotation = targetGroup.target.transform.rotation;
         }
 
@@ -2576,16 +2576,6 @@ public class GameModel : MonoBehaviour
                         break;
                 }
             });
-
-            TechMgr.NativeHelper.ShowAlert("Title", "Message", "negavite btn title", "positive btn title", delegate (int buttonIndex) {
-                switch (buttonIndex)
-                {
-                    case 0:
-                        break;
-                    case 1:
-                        break;
-                }
-            });
         }
     }
     /// <summary>
@@ -3411,8 +3401,8 @@ public class GameModel : MonoBehaviour
             });
         TechMgr.Datastore.GameDb.shareSessionList.Add(new ShareSession
         {
-            stageOrder = nowStageOrder == 0 ? 99 : nowStageOrder - 1,
-            failCount = TechMgr.Datastore.GameDb.stageDataList[nowStageOrder == 0 ? 99 : nowStageOrder - 1].failCount
+            stageOrder = nowStageOrder == 0 ? 999 : nowStageOrder - 1,
+            failCount = TechMgr.Datastore.GameDb.stageDataList[nowStageOrder == 0 ? 999 : nowStageOrder - 1].failCount
         });
 
         // 金币入框后等待玩家分享/关闭照片选择框
@@ -3462,6 +3452,7 @@ public class GameModel : MonoBehaviour
             width * sizeFix, height * sizeFix), 0, 0);
         newTex.Apply();
         byte[] bytes = newTex.EncodeToPNG();
+        Destroy(newTex);
         System.IO.File.WriteAllBytes(Application.persistentDataPath + "/Screenshot.png", bytes);
         yield return WaitFor.EndOfFrame;
 
@@ -3738,8 +3729,7 @@ public class GameModel : MonoBehaviour
     #endregion
     #region 显示Boss资料与过关奖励
     /// <summary>
-    /// Boss reward screen for the boss at the highest stage reached. nowBossOrder must be found or
-    /// the list index below throws.
+    /// Boss reward screen for the boss just cleared, whose stage nowStageOrder now holds.
     /// </summary>
     private IEnumerator ShowBossRewardPanel()
     {
@@ -3752,7 +3742,7 @@ public class GameModel : MonoBehaviour
         nowBossOrder = -1;
         for (int i = 0; i < OGTuner.globalParam.bossStageList.Count; i++)
         {
-            if (OGTuner.globalParam.bossStageList[i] == TechMgr.Datastore.GameDb.highestStageOrderStay)
+            if (OGTuner.globalParam.bossStageList[i] == nowStageOrder)
             {
                 nowBossStage = OGTuner.globalParam.bossStageList[i];
                 nowBossOrder = i;
@@ -3849,6 +3839,7 @@ public class GameModel : MonoBehaviour
         Scenes.ScreenLock(true);
         GameStatus.isRevive = true;
         StopCoroutine("ShowRevivePanel");
+        StopCoroutine("RevivePanel_EatFruitAnimation");
         LeanTween.cancel(view.revivePanel.clock);
         view.revivePanel.fruit.transform.SetParent(view.revivePanel.clock.transform);
         view.revivePanel.self.SetActive(false);

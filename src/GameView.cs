@@ -329,7 +329,7 @@ public class GameView : MonoBehaviour
         for (int i = 0; i < 10; i++)
         {
             objClone[i] = Instantiate(effectIn.transform.parent.gameObject, effectIn.transform.parent.parent);
-            effectInClone[i].obj = Instantiate(effectIn, objClone[i].transform);
+            effectInClone[i].obj = objClone[i].transform.GetChild(effectIn.transform.GetSiblingIndex()).gameObject;
             effectInClone[i]._transform = effectInClone[i].obj.transform;
             effectInClone[i]._rectTransform = effectInClone[i].obj.GetComponent<RectTransform>();
             // Each clone's parent is turned by i × 36 degrees, so the ten copies form an even

@@ -216,8 +216,8 @@ public class MainGame : MonoBehaviour
             if(nowParam.speedSwitchTime == 0 && nowParam.shotSpeedChange == 0 && maxRotateSpeed != minRotateSpeed)
             {
                 // speedSwitch true means speed is moving toward maxRotateSpeed. False means it is
-                // moving toward -minRotateSpeed. The direction of each comparison flips for a
-                // clockwise start.
+                // moving toward -minRotateSpeed. A clockwise start mirrors both: toward
+                // -maxRotateSpeed, then minRotateSpeed.
                 if (speedSwitch)
                 {
                     if (!GameStatus.startInCW)
@@ -233,7 +233,7 @@ public class MainGame : MonoBehaviour
                     }
                     else
                     {
-                        if (nowRotateSpeed > maxRotateSpeed)
+                        if (nowRotateSpeed > -maxRotateSpeed)
                         {
                             nowRotateSpeed -= rotateSpeedCount;
                         }
@@ -258,7 +258,7 @@ public class MainGame : MonoBehaviour
                     }
                     else
                     {
-                        if (nowRotateSpeed < -minRotateSpeed)
+                        if (nowRotateSpeed < minRotateSpeed)
                         {
                             nowRotateSpeed += rotateSpeedCount;
                         }
@@ -726,11 +726,12 @@ public class MainGame : MonoBehaviour
         rigid.bodyType = RigidbodyType2D.Dynamic;
 
         leanTweenObjList.Add(extraKnife);
+        GameObject knife = extraKnife;
         LeanTween.moveLocalY(extraKnife, 475 + 170 * nowParam.targetSize, flyTime).setOnComplete(() =>
         {
             // The collider offset is set to zero only once the knife has arrived, so it does not
             // change while the knife is in flight.
-            extraKnife.GetComponent<PolygonCollider2D>().offset = Vector2.zero;
+            knife.GetComponent<PolygonCollider2D>().offset = Vector2.zero;
         });
     }
     #endregion

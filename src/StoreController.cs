@@ -458,9 +458,7 @@ public class StoreController : MonoBehaviour {
             // Runs after the hold count above went up, so the purchase that passes 3 items skips
             // this.
             if(TechMgr.Datastore.GameDb.holdFruitCount + TechMgr.Datastore.GameDb.holdKnifeCount + TechMgr.Datastore.GameDb.holdWallCount <= 3){  //db: tutorial FTUE
-                View.scrollView.onValueChanged.RemoveListener((Vector2 v2) => {
-            		OnScrollValueChange(v2);
-                });
+                View.scrollView.onValueChanged.RemoveListener(OnScrollValueChange);
             }
             //---------------------------------
             Singleton<GameMgr>.Instance.Audios.PlaySfx(Singleton<GameMgr>.Instance.Audios.Unlock );

@@ -274,7 +274,7 @@ public class StoreModel : MonoBehaviour
         if (TechMgr.Datastore.GameDb.holdFruitCount + TechMgr.Datastore.GameDb.holdKnifeCount +
             TechMgr.Datastore.GameDb.holdWallCount <= 3)
         {
-            View.scrollView.onValueChanged.AddListener((v2) => { Ctrl.OnScrollValueChange(v2); });
+            View.scrollView.onValueChanged.AddListener(Ctrl.OnScrollValueChange);
         }
 
         // Saved frame numbers are one ahead of the model's set index, so frame 1 is passed as
@@ -636,9 +636,7 @@ public class StoreModel : MonoBehaviour
         switch (nowTag)
         {
             case NowStoreTag.Knife:
-                // Adding 15 to a quaternion component is not a 15 degree rotation. The value
-                // passed is whatever that sum gives.
-                LeanTween.rotateZ(selectedItem, selectedItemQ.z + 15, 0.5f).setEase(LeanTweenType.easeInOutSine)
+                LeanTween.rotateZ(selectedItem, selectedItemQ.eulerAngles.z + 15, 0.5f).setEase(LeanTweenType.easeInOutSine)
                     .setLoopPingPong(-1);
                 break;
             case NowStoreTag.Fruit:
@@ -684,7 +682,7 @@ public class StoreModel : MonoBehaviour
         View.reminderItem.transform.GetChild(1).GetComponent<Image>().material = GameScene.view.defaultMaterial;
         LeanTween.cancel(View.reminderItem);
         var itemReminderQ = View.reminderItem.transform.rotation;
-        LeanTween.rotateZ(View.reminderItem, itemReminderQ.z + 15, 0.5f).setEase(LeanTweenType.easeInOutSine)
+        LeanTween.rotateZ(View.reminderItem, itemReminderQ.eulerAngles.z + 15, 0.5f).setEase(LeanTweenType.easeInOutSine)
             .setLoopPingPong(-1);
         // The banner slides in from bannerObjX. The item box follows after 0.4 s, overshooting to
         // +1220 and settling at +1120, then hides itself after a further 7 s.
@@ -853,7 +851,7 @@ public class StoreModel : MonoBehaviour
         LeanTween.value(obj.itemObj, value4 =>
         {
             objRectTransform.offsetMax = new Vector2(objRectTransform.offsetMax.x, value4);
-        }, -400, maxYTmp, 0.25f);
+        }, -510, maxYTmp, 0.25f);
         StopCoroutine(nameof(LightRotate));
         foreach (Transform child in View.newItemAnime.groupObj.transform)
         {

@@ -187,9 +187,15 @@ public class MenuMissionTests
 
         // The last knife of the pool, thrown before the last stage, fails the mission.
         GameStatus.totalLeftKnife = 1;
+        System.IO.TextWriter stdout = System.Console.Out;
+        System.IO.StringWriter console = new System.IO.StringWriter();
+        System.Console.SetOut(console);
         Throw(play);
         play.Run("wait 3");
+        System.Console.SetOut(stdout);
         Assert.Equal("Retry Challenge 2 | Speed Run\n1st Attempt | Later | Retry", NativeHelper.LastAlert);
+        // The retry dialog is the only one asked for.
+        Assert.DoesNotContain("[alert] not shown", console.ToString());
         play.Run("alert 1", "wait 3");
         Assert.Contains("leftCount: 1 of 3\n", play.Show());
         Assert.Contains("totalLeftKnifeText: 20\n", play.Show());

@@ -247,6 +247,12 @@ public class StageFlowTests
         Assert.DoesNotContain("titleText", screen);
         Assert.Contains("stageNumber: 30\n", screen);
         Assert.True(GameStatus.canRotate);
+
+        // Its reward comes when it is cleared, though later stages were reached by skipping.
+        Datastore.GameDb.highestStageOrderStay = 40;
+        Clear(play);
+        Assert.Contains("bossRewardText: BOSS 2 CLEARED\n", play.Show());
+        Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]

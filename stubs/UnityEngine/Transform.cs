@@ -77,6 +77,7 @@ namespace UnityEngine
             }
             Engine.RefreshActive(gameObject);
         }
+        public int GetSiblingIndex() => parentInternal == null ? 0 : parentInternal.children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (parentInternal == null) return;
