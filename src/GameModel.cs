@@ -3764,12 +3764,12 @@ public class GameModel : MonoBehaviour
         GameScene.view.bossRewardItem.transform.localScale = new Vector3(2f, 2f, 1f);
         GameScene.view.bossRewardItem.GetComponent<Image>().color = Color.white;
         GameScene.view.bossRewardItem.GetComponent<Image>().sprite
-            = GameScene.view.knifeSetList[(int)(itemOrderList[nowBossOrder] / 3)-1]
+            = GameScene.view.knifeSetList[itemOrderList[nowBossOrder] / 3 - 1]
               .color[2].GetComponent<SpriteRenderer>().sprite;
         GameScene.view.StartCoroutine("LightRotate", GameScene.view.bossRewardLight.transform);
         LeanTween.scale(GameScene.view.bossRewardUseBtn,
             new Vector3(1.1f, 1.1f, 1f), 0.25f).setEase(LeanTweenType.easeInOutSine).setLoopPingPong(-1);
-        GameScene.storeView.itemBossViewList[(int)(itemOrderList[nowBossOrder] / 3)-1].SetActive(false);
+        GameScene.storeView.itemBossViewList[itemOrderList[nowBossOrder] / 3 - 1].SetActive(false);
 
         yield return new WaitUntil(() => !GameStatus.isBossRewardShowing);
         LeanTween.cancel(GameScene.view.bossRewardUseBtn);
@@ -3992,7 +3992,7 @@ public class GameModel : MonoBehaviour
         {
             view.videoCoinPanel.textObj.GetComponent<Text>().text =
                     ((int)value).ToString();
-        }, (float)getCoinWaitCount, 0f, 0.5f);
+        }, getCoinWaitCount, 0f, 0.5f);
         yield return new WaitForSeconds(1f);
 
         // 是臭鼬獎勵

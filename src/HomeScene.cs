@@ -284,7 +284,7 @@ public class HomeScene : BaseScene
         GameScene.view.playerGroup_HandShadow.transform.position = new Vector3(GameScene.view.playerGroup_HandShadow.transform.position.x, GameScene.view.playerKnife.transform.position.y, GameScene.view.playerKnife.transform.position.z);
         // The player group starts below the screen and slides up to y 0. Example: height 1920
         // gives -9.6.
-        GameScene.view.playerGroup.transform.position = new Vector3(0f, (float)(-Screen.height) / 200f, 0f);
+        GameScene.view.playerGroup.transform.position = new Vector3(0f, -Screen.height / 200f, 0f);
         yield return new WaitForSeconds(0.4f);
         LeanTween.delayedCall(0.1f, (Action)delegate
         {
@@ -307,8 +307,8 @@ public class HomeScene : BaseScene
             yield return new WaitForSeconds(0.075f);
             // Dividing the scaled position by five returns each knife to where it stood before the
             // push-out, staggered 0.075 s apart.
-            LeanTween.moveLocal(newKnife[i].gameObject, new Vector3(newKnife[i].transform.localPosition.x / 5f, newKnife[i].transform.localPosition.y / 5f, 0f), 0.25f).setEase(LeanTweenType.easeInSine);
-            LeanTween.moveLocal(newShadow[i].gameObject, new Vector3(newShadow[i].transform.localPosition.x / 5f, newShadow[i].transform.localPosition.y / 5f, 0f), 0.25f).setEase(LeanTweenType.easeInSine).setOnComplete((Action)delegate
+            LeanTween.moveLocal(newKnife[i], new Vector3(newKnife[i].transform.localPosition.x / 5f, newKnife[i].transform.localPosition.y / 5f, 0f), 0.25f).setEase(LeanTweenType.easeInSine);
+            LeanTween.moveLocal(newShadow[i], new Vector3(newShadow[i].transform.localPosition.x / 5f, newShadow[i].transform.localPosition.y / 5f, 0f), 0.25f).setEase(LeanTweenType.easeInSine).setOnComplete((Action)delegate
             {
                 Singleton<GameMgr>.Instance.Audios.PlaySfx(Singleton<GameMgr>.Instance.Audios.Poke);
                 GameScene.view.ShakeOnce(GameScene.view.targetGroup.imgGroup, 2f, 0.02f);
