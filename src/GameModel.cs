@@ -364,7 +364,7 @@ public class GameModel : MonoBehaviour
     private WaitWhile waitWhilePause = new WaitWhile(() => GameStatus.isPause);
 
     private GameObject _fruitCloneObj;
-    private Vector2 _closeObjVector3 = new Vector3(0f, 300f, 0f);
+    private Vector2 _closeObjLPos = new Vector3(0f, 300f, 0f);
     private Vector2 _coinEasyPos = new Vector2(100f, -170f);
     private Vector2 _coinHardPos = new Vector2(56f, -40f);
     private Vector2 _targetGroupVector2 = new Vector2(1.2f, 1.2f);
@@ -395,7 +395,7 @@ public class GameModel : MonoBehaviour
             nowStageOrder = TechMgr.Datastore.GameDb.nowStageOrder;
         }
 
-        int knifeGroup2Qty = 0, knifeCoinCount = 0;
+        int coinKnifeQty = 0, knifeCoinCount = 0;
         // The 1000 is hard-coded and must not exceed the lengths of stageParam and stageDataList.
         // A negative coinLeft marks a stage whose coin budget was never set, so this fills it once
         // and keeps the counts of stages already partly collected.
@@ -404,28 +404,28 @@ public class GameModel : MonoBehaviour
             if (OGTuner.stageParam[i].staticKnifeCount > 0 && stageDataList[i].coinLeft < 0)
             {
                 // 金币总数
-                knifeGroup2Qty = OGTuner.stageParam[i].staticKnifeCount < 7
+                coinKnifeQty = OGTuner.stageParam[i].staticKnifeCount < 7
                                     ? OGTuner.stageParam[i].staticKnifeCount
                                     : 6;
-                knifeGroup2Qty = knifeGroup2Qty < OGTuner.stageParam[i].knifeLeft
-                                    ? knifeGroup2Qty
+                coinKnifeQty = coinKnifeQty < OGTuner.stageParam[i].knifeLeft
+                                    ? coinKnifeQty
                                     : OGTuner.stageParam[i].knifeLeft;
                 // Coins per static knife fall as the knife count rises, using the same formula as
                 // SetStageStaticObj. The counted knives are capped at 6 and at knifeLeft.
                 // Examples: 2 knives give 2 × 3 = 6 coins, 3 knives give 3 × 2 = 6, 5 knives give
                 // 5 × 1 = 5.
-                knifeCoinCount = (knifeGroup2Qty < 3)
+                knifeCoinCount = (coinKnifeQty < 3)
                                     ? 3
-                                    : ((knifeGroup2Qty < 4)
+                                    : ((coinKnifeQty < 4)
                                         ? 2
                                         : 1);
 
-                stageDataList[i].coinLeft = knifeGroup2Qty * knifeCoinCount;
+                stageDataList[i].coinLeft = coinKnifeQty * knifeCoinCount;
             }
 
         }
 
-        view.closeObj.transform.localPosition = new Vector3(0f, 300f, 0f);
+        view.closeObj.transform.localPosition = _closeObjLPos;
         view.closeObj.transform.localScale = Vector3.zero;
         GameStatus.nowBgColorOrder = TechMgr.Datastore.GameDb.nowBgColorOrder;
         if (TechMgr.Datastore.GameDb.highestStageOrderStay >= 1 && GameStatus.enableStore)
@@ -1137,7 +1137,7 @@ public class GameModel : MonoBehaviour
         targetGroup.self.transform.localScale = Vector2.one;
         clockGroup.rotateImg.fillAmount = 0f;
         clockGroup.speedImg.fillAmount = 0f;
-        view.closeObj.transform.localPosition = _closeObjVector3;
+        view.closeObj.transform.localPosition = _closeObjLPos;
         view.closeObj.transform.localScale = Vector3.zero;
         TechMgr.Datastore.GameDb.nowBgColorOrder = GameStatus.nowBgColorOrder;
         view.blackBg.SetActive(false);
@@ -1992,16 +1992,16 @@ public class GameModel : MonoBehaviour
     void SetStageStaticObj(int max)
     {
         // 金币总数和木桩飞刀数量有关
-        int knifeGroup2Qty = nowParam.staticKnifeCount < 7
+        int coinKnifeQty = nowParam.staticKnifeCount < 7
                                     ? nowParam.staticKnifeCount
                                     : 6;
-        knifeGroup2Qty = knifeGroup2Qty < nowParam.knifeLeft
-                            ? knifeGroup2Qty
+        coinKnifeQty = coinKnifeQty < nowParam.knifeLeft
+                            ? coinKnifeQty
                             : nowParam.knifeLeft;
 
-        int knifeCoinCount = (knifeGroup2Qty < 3)
+        int knifeCoinCount = (coinKnifeQty < 3)
                             ? 3
-                            : ((knifeGroup2Qty < 4)
+                            : ((coinKnifeQty < 4)
                                 ? 2
                                 : 1);
 
@@ -3225,7 +3225,7 @@ public class GameModel : MonoBehaviour
             if (!isTextShowing)
             {
                 isTextShowing = true;
-                view.closeObj.transform.localPosition = new Vector3(0f, 300f, 0f);
+                view.closeObj.transform.localPosition = _closeObjLPos;
                 view.closeObj.transform.localScale = Vector3.zero;
             }
             else

@@ -32,9 +32,9 @@ public class HomeScene : BaseScene
 
     private float rotateValue = 50f;
 
-    private float tmpY;
+    private float stageTextY;
 
-    private float tmpY2;
+    private float stageNumberY;
 
     private WaitForEndOfFrame waitForEndOfFrame = new WaitForEndOfFrame();
 
@@ -291,16 +291,16 @@ public class HomeScene : BaseScene
             Scenes.ScreenFlash(0.5f, false, true);
         });
         LeanTween.alpha(tapPanel.GetComponent<RectTransform>(), 0f, 0.5f);
-        tmpY = GameScene.view.stageTextObj.transform.localPosition.y;
-        tmpY2 = GameScene.view.stageNumber.transform.localPosition.y;
+        stageTextY = GameScene.view.stageTextObj.transform.localPosition.y;
+        stageNumberY = GameScene.view.stageNumber.transform.localPosition.y;
         // Stage labels start 500 above their place and slide back to the saved heights.
-        GameScene.view.stageTextObj.transform.localPosition = new Vector3(0f, tmpY + 500f, 0f);
-        GameScene.view.stageNumber.transform.localPosition = new Vector3(0f, tmpY2 + 500f, 0f);
+        GameScene.view.stageTextObj.transform.localPosition = new Vector3(0f, stageTextY + 500f, 0f);
+        GameScene.view.stageNumber.transform.localPosition = new Vector3(0f, stageNumberY + 500f, 0f);
         LeanTween.alpha(melon.GetComponent<RectTransform>(), 0f, 0.5f);
         LeanTween.alpha(melon.transform.GetChild(0).GetComponent<RectTransform>(), 0f, 0.5f);
         yield return new WaitForSeconds(0.5f);
-        LeanTween.moveLocalY(GameScene.view.stageTextObj, tmpY, 0.4f).setEase(LeanTweenType.easeOutSine);
-        LeanTween.moveLocalY(GameScene.view.stageNumber, tmpY2, 0.4f).setEase(LeanTweenType.easeOutSine);
+        LeanTween.moveLocalY(GameScene.view.stageTextObj, stageTextY, 0.4f).setEase(LeanTweenType.easeOutSine);
+        LeanTween.moveLocalY(GameScene.view.stageNumber, stageNumberY, 0.4f).setEase(LeanTweenType.easeOutSine);
         Vector3 targetTmpV3 = GameScene.view.targetGroup.imgGroup.transform.position;
         for (int i = 0; i < newKnife.Count; i++)
         {

@@ -81,7 +81,7 @@ public class MainGame : MonoBehaviour
             }
         }
     }
-    private float rotateSpeedCount;
+    private float rotateSpeedStep;
     private GameView.ClockGroup clockGroup
     {
         get { return GameScene.view.clockGroup; }
@@ -121,7 +121,7 @@ public class MainGame : MonoBehaviour
         if (GameStatus.nowMission == 0 && nowParam.extraKnife == 0) { RubberBanding(); }
         // Per-frame step used by the speed ping-pong in Update. For example, min 100 and max 300
         // give 0.01 * 400 / 8 = 0.5 per frame.
-        rotateSpeedCount = 0.01f * (Mathf.Abs(nowParam.rotateSpeedMax) + Mathf.Abs(nowParam.rotateSpeedMin)) / 8;
+        rotateSpeedStep = 0.01f * (Mathf.Abs(nowParam.rotateSpeedMax) + Mathf.Abs(nowParam.rotateSpeedMin)) / 8;
         // These are set after RubberBanding, so they overwrite the scaled limits it wrote. Only
         // the scaled current speed survives.
         maxRotateSpeed = nowParam.rotateSpeedMax;
@@ -224,7 +224,7 @@ public class MainGame : MonoBehaviour
                     {
                         if (nowRotateSpeed < maxRotateSpeed)
                         {
-                            nowRotateSpeed += rotateSpeedCount;
+                            nowRotateSpeed += rotateSpeedStep;
                         }
                         else
                         {
@@ -235,7 +235,7 @@ public class MainGame : MonoBehaviour
                     {
                         if (nowRotateSpeed > -maxRotateSpeed)
                         {
-                            nowRotateSpeed -= rotateSpeedCount;
+                            nowRotateSpeed -= rotateSpeedStep;
                         }
                         else
                         {
@@ -249,7 +249,7 @@ public class MainGame : MonoBehaviour
                     {
                         if (nowRotateSpeed > -minRotateSpeed)
                         {
-                            nowRotateSpeed -= rotateSpeedCount;
+                            nowRotateSpeed -= rotateSpeedStep;
                         }
                         else
                         {
@@ -260,7 +260,7 @@ public class MainGame : MonoBehaviour
                     {
                         if (nowRotateSpeed < minRotateSpeed)
                         {
-                            nowRotateSpeed += rotateSpeedCount;
+                            nowRotateSpeed += rotateSpeedStep;
                         }
                         else
                         {
@@ -713,11 +713,11 @@ public class MainGame : MonoBehaviour
     /// Makes a knife from the player knife, points it down, and moves it to local y 475 + 170 *
     /// targetSize over flyTime. For example, targetSize 1 gives 645.
     /// </summary>
-    void ShotTopKnife(float flyTime, float disY)
+    void ShotTopKnife(float flyTime, float startY)
     {
         extraKnife = Instantiate(GameScene.view.playerKnife, GameScene.view.tempGroup);
         if (!extraKnife.activeSelf) { extraKnife.SetActive(true); }
-        extraKnife.transform.position = new Vector3(0, disY, 0);
+        extraKnife.transform.position = new Vector3(0, startY, 0);
         extraKnife.transform.eulerAngles = new Vector3(0, 0, 180);
 
         extraKnife.GetComponent<Knife>().isTopKnife = true;
