@@ -121,7 +121,7 @@ public class Scenes : MonoBehaviour
         {
 			// Starting from transparent white lets the first half of the tween fade in rather than
 			// jump.
-			instance.screenFlashImg.color = new Color(1f, 1f, 1f, 0f);
+			instance.screenFlashImg.color = NewColor.whiteAlpha;
 			LeanTween.alpha(instance.screenFlashRectTransform, .75f, time / 2f)
 				.setEase(LeanTweenType.easeOutQuad)
                 .setOnComplete(()=>

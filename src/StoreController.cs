@@ -112,7 +112,7 @@ public class StoreController : MonoBehaviour {
         Model.SelectFrameSwitch(Model.nowFrameList[Model.selectedNowFrame].self.transform);
         Model.HideBtn();
         //---------------------------------
-        if(selectTag == 1){
+        if(selectTag == (int)TagButtonID.KNIFE){
             if(Model.isStoreTagActived[1] == false){
                 View.newTag.transform.position = new Vector3(3, Model.newTagPos.y, 0);
                 View.newTag.SetActive(true);
@@ -124,7 +124,7 @@ public class StoreController : MonoBehaviour {
             if(Model.isStoreTagActived[0] == false){
                 Model.isStoreTagActived[0] = true;
             }
-        }else if(selectTag == 2){
+        }else if(selectTag == (int)TagButtonID.WALL){
             if(Model.isStoreTagActived[1] == false){
                 Model.isStoreTagActived[1] = true;
             }

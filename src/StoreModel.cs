@@ -548,13 +548,13 @@ public class StoreModel : MonoBehaviour
                     GameScene.instance.wallCanvas.gameObject.SetActive(false);
                     LeanTween.moveLocalY(View.itemNameLineObj, itemNameLineLPos.y, 0.1f)
                         .setEase(LeanTweenType.easeInOutSine);
-                    // The new tag shows on the first tab until that tab has been opened. After
-                    // that it moves to the knife tab, placed at 3.5 units at 1280 × 2272. Once
+                    // The new tag shows on the knife tab until that tab has been opened. After
+                    // that it moves to the wall tab, placed at 3.5 units at 1280 × 2272. Once
                     // both tabs have been opened the tag is destroyed, so later code must
                     // null-check View.newTag.
                     if (isStoreTagActived[0])
                     {
-                        if (isStoreTagActived[(int) StoreController.TagButtonID.KNIFE])
+                        if (isStoreTagActived[1])
                         {
                             Destroy(View.newTag);
                         }
