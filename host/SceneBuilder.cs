@@ -108,11 +108,9 @@ public static class SceneBuilder
 
         BuildStore(gameScene.StoreCanvas.gameObject);
 
-        GameObject scenesObj = Child("Scenes", root);
-        scenesObj.AddComponent<Scenes>();
+        Child("Scenes", root).AddComponent<Scenes>();
         Child("Menu", root).AddComponent<Menu>();
-        GameObject mgrObj = Child("GameMgr", root);
-        mgrObj.AddComponent<GameMgr>();
+        Child("GameMgr", root).AddComponent<GameMgr>();
         DevCanvas devCanvas = Child("DevCanvas", root).AddComponent<DevCanvas>();
 
         foreach (MonoBehaviour behaviour in Object.FindObjectsOfType<MonoBehaviour>())

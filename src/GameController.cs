@@ -284,12 +284,11 @@ public class GameController : MonoBehaviour
             });
 
             // One flag per shop item; each opening starts a new session that later taps update.
-            List<bool> tmpAddData = new List<bool>() {false, false, false, false};
             GameDb.iapSessionList.Add(new IapSession()
             {
                 openOnStageNum = GameScene.model.nowStageOrder,
                 openOnHoldCoin = GameScene.model.coinHoldCount,
-                itemPurchaseList = tmpAddData
+                itemPurchaseList = new List<bool>() {false, false, false, false}
             });
         }
     }

@@ -6,7 +6,6 @@ public class StoreController : MonoBehaviour {
     //==========================================
     #region A. Key Data Structure Declaration and Initialization
     //==========================================
-    private float xTmp;
     
     private StoreView View{
         get{
@@ -508,8 +507,7 @@ public class StoreController : MonoBehaviour {
             TechMgr.Datastore.GameDb.reminderSelectedList.Add(isOpenStore);
         LeanTween.cancel(View.reminderItem);
         // The banner first moves 40 units right, then slides to Model.bannerObjX and hides.
-        xTmp = View.reminder.bannerObj.transform.localPosition.x + 40;
-        LeanTween.moveLocalX(View.reminder.bannerObj, xTmp, 0.15f).setEase(LeanTweenType.easeOutSine).setOnComplete(()=>{
+        LeanTween.moveLocalX(View.reminder.bannerObj, View.reminder.bannerObj.transform.localPosition.x + 40, 0.15f).setEase(LeanTweenType.easeOutSine).setOnComplete(()=>{
             LeanTween.moveLocalX(View.reminder.bannerObj, Model.bannerObjX, 0.4f).setEase(LeanTweenType.easeInSine).setOnComplete(()=>{
                 View.reminder.groupObj.SetActive(false);
                 Model.isReminderShowing = false;

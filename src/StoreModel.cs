@@ -282,7 +282,6 @@ public class StoreModel : MonoBehaviour
         GameScene.model.DirectSetWall(TechMgr.Datastore.GameDb.selectedWallFrame - 1);
     }
 
-    private float xTmp;
     
     /// <summary>
     /// Fills in first-run save data. An empty or null fruit sold list rebuilds all three sold
@@ -715,8 +714,7 @@ public class StoreModel : MonoBehaviour
         LeanTween.cancel(View.reminderItem);
         // The banner first nudges 40 units right, then slides back to bannerObjX before the group
         // is switched off.
-        xTmp = View.reminder.bannerObj.transform.localPosition.x + 40;
-        LeanTween.moveLocalX(View.reminder.bannerObj, xTmp, 0.15f).setEase(LeanTweenType.easeOutSine).setOnComplete(() =>
+        LeanTween.moveLocalX(View.reminder.bannerObj, View.reminder.bannerObj.transform.localPosition.x + 40, 0.15f).setEase(LeanTweenType.easeOutSine).setOnComplete(() =>
         {
             LeanTween.moveLocalX(View.reminder.bannerObj, bannerObjX, 0.4f).setEase(LeanTweenType.easeInSine)
                 .setOnComplete(() => { View.reminder.groupObj.SetActive(false); });
@@ -813,8 +811,7 @@ public class StoreModel : MonoBehaviour
         }
 
         StartCoroutine(nameof(LightRotate), View.newItemAnime.lightObj.transform);
-        var objTransform = obj.itemObj.transform;
-        var parentTmp = objTransform.parent;
+        var parentTmp = obj.itemObj.transform.parent;
         obj.itemObj.transform.SetParent(View.newItemAnime.groupObj.transform);
         var objRectTransform =
             obj.itemObj.GetComponent<RectTransform>();
