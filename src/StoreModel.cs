@@ -282,7 +282,6 @@ public class StoreModel : MonoBehaviour
         GameScene.model.DirectSetWall(TechMgr.Datastore.GameDb.selectedWallFrame - 1);
     }
 
-    
     /// <summary>
     /// Fills in first-run save data. An empty or null fruit sold list rebuilds all three sold
     /// lists.
